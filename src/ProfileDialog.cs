@@ -1,0 +1,111 @@
+using UnityEngine;
+
+public class ProfileDialog : UIDialog
+{
+	//------------------------------------------------------
+	
+	private enum eButtons
+	{
+		BUTTON_BACK,
+		BUTTON_RESET,
+		BUTTON_OPEN_FEINT,
+		BUTTON_ACHIVEMENTS,
+	}
+	private ProfileScreen m_parentScreen;
+	
+	//------------------------------------------------------
+	
+	public ProfileDialog(){}
+	
+	//------------------------------------------------------
+	
+	public static ProfileDialog Create()
+	{
+		GameObject diallog_object = new GameObject("ProfileDialog");
+		return (ProfileDialog)diallog_object.AddComponent(typeof(ProfileDialog));
+	}
+    //------------------------------------------------------
+
+    public override void Init(UIScreen oScreen)
+	{	
+		base.Init(oScreen);
+		m_parentScreen = (ProfileScreen)oScreen;
+
+		UIButton oBack = CreateButton((int)eButtons.BUTTON_BACK,"back","back_active");
+		oBack.SetSound("bubble_burst_soft");
+		
+		UIButton oReset = CreateButton((int)eButtons.BUTTON_RESET, "delete", "delete_active");
+		oReset.SetSound("bubble_burst_soft");
+
+		UIButton oAchivBttn = CreateButton((int)eButtons.BUTTON_ACHIVEMENTS, "achievements_off", "achievements_on");
+		oAchivBttn.SetSound("bubble_burst_soft");
+
+        UIButton oOpenFeint = CreateButton((int)eButtons.BUTTON_OPEN_FEINT, "online", "online_active");
+        oOpenFeint.SetSound("bubble_burst_soft");
+
+
+        UILabel profName = (UILabel)GetObject("profile_name").GetComponent("UILabel");
+        UILabel profScore = (UILabel)GetObject("score").GetComponent("UILabel");
+        UILabel profAchivs = (UILabel)GetObject("achievements").GetComponent("UILabel");
+
+		string prof_stuff = Game.GetGame().GetCurrentProfile().GetName();
+        profName.SetText(prof_stuff);
+
+		prof_stuff = Game.GetGame().GetCurrentProfile().GetGameProgress().GetScore().ToString();
+		profScore.SetText(prof_stuff);
+
+		prof_stuff = Game.GetGame().GetCurrentProfile().GetUnlockedAchievementsNumber().ToString();
+		profAchivs.SetText(prof_stuff);
+		
+		if(!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+        {
+            profName.SetVisible(false);
+			GetDisplayObject("name").SetUIVisible(false);
+			GetDisplayObject("OpenFeit").SetUIVisible(false);
+        }
+        else
+        {
+			profName.SetVisible(false);
+			GetDisplayObject("name").SetUIVisible(false);
+			GetDisplayObject("OpenFeit").SetUIVisible(true);
+		}
+		
+		// turn off the openfeint button if we're disconnected
+		if (!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+		{
+			oOpenFeint.Hide();
+		}
+	}
+	//---------------------------------------------------
+	
+	public override void OnTouchRelease(int sender)
+	{
+         eButtons eTouchButton = (eButtons)sender;
+		switch(eTouchButton)
+		{
+			case eButtons.BUTTON_BACK:
+				m_parentScreen.Back();
+			break;
+			
+			case eButtons.BUTTON_RESET:
+				m_parentScreen.GoToProfileResetScreen();
+			break;
+
+            case eButtons.BUTTON_OPEN_FEINT:
+                OpenFeintController.ViewDashboard();
+            break;
+
+			case eButtons.BUTTON_ACHIVEMENTS:
+				m_parentScreen.GoToAchivementsScreen();
+			break;
+			
+		}
+		
+	}
+	//---------------------------------------------------
+	
+	public override void UpdateTimed(int deltat)
+	{
+		base.UpdateTimed(deltat);
+	}
+}
