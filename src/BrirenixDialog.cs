@@ -30,7 +30,7 @@ public class BrirenixDialog : UIDialog
 		// InvalidCastException here.
 		m_screen = (StartupScreen)oScreen;
 		
-		UIButton pButton = null;
+		OLD_UIButton pButton = null;
 		
 		pButton = CreateButton( (int)eButtons.BUTTON_OK, "no", "no_active" );
 		pButton.SetSound( string.Empty );

@@ -70,7 +70,7 @@ public class CameraHook :  MonoBehaviour {
 	{
 		if(m_hero != null)
 		{
-			float velocity = (int)m_hero.GetDirection() == (int)Direction.LEFT ? -m_hero.GetHorizontalVelocity() : m_hero.GetHorizontalVelocity();
+			float velocity = (int)m_hero.GetDirection() == (int)Character.CharacterDirection.DIR_LEFT ? -m_hero.GetHorizontalVelocity() : m_hero.GetHorizontalVelocity();
 			float newLookahead = velocity * 170.66667f / 172f;
       		
 			if(m_currentLookAhead < 0 && newLookahead > 0 || m_currentLookAhead > 0 && newLookahead < 0)

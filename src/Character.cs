@@ -483,7 +483,7 @@ public class Character : LevelObject
 		// below platform
 		if (IsBelowTheLevel())
 		{	
-			SendMessage(LevelObject.MessageType.MESSAGE_DIE, (int) MessageParam.PARAM_DIE_FALL);
+			SendMessage((int)MessageType.MESSAGE_DIE, (int) MessageParam.PARAM_DIE_FALL);
 			
 			// set state
 			SetState(CharacterState.STATE_INACTIVE);

@@ -11,6 +11,8 @@ public class CollisionHandler
     const int FLIP_NONE = 0x00;
     const int FLIP_HORIZONTAL = 0x01;
     const int FLIP_VERTICAL = 0x02;
+    public const int FLAG_JUMPED_ON = (int)CollisionType.Block;
+    public const int FLAG_DROWN = (int)CollisionType.Deadly;
 	
     public int [,] m_collisionMap;
 	

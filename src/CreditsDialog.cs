@@ -33,7 +33,7 @@ public class CreditsDialog : UIDialog
 
         m_parentScreen = (CreditsScreen)oScreen;
         
-        UIButton button = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
+        OLD_UIButton button = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
         CreateTextView(-1, "credits");
     }
 

@@ -60,7 +60,7 @@ public class Creeper : LevelObject
 
 	public override void CollisionWithHero()
 	{
-		Game.GetGame().GetCurrentLevel().m_giana.SendMessage(CommonStateMsg.GAME_OBJECT_MSG_HIT, EnemyType.ENEMY_BURN);
+		Game.GetGame().GetCurrentLevel().m_giana.SendMessage((int)Character.MessageType.MESSAGE_DIE, (int)Character.MessageParam.PARAM_DIE_FIRE);
 	}
 
 	/// <summary>

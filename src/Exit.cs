@@ -131,7 +131,7 @@ public class Exit : LevelObject
 					// screen is opened.
 					m_game.GetGameProgress().SetTimeLeft((uint)m_game.GetCurrentLevel().GetTime());
 					m_game.GetGameProgress().SetLevelFinished((m_game.GetCurrentLevel().IsPerfect()) ? 
-						Game.GameTaskParam.TASK_FINISH_PERFECT : Game.GameTaskParam.TASK_FINISH, true);
+						Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED, true);
 					m_game.GoToLevelSummary();
 				}
 			}
@@ -193,7 +193,7 @@ public class Exit : LevelObject
                             m_game.GetGameProgress().GetCurrentLevelId(),
 							m_game.GetCurrentLevel().GetRedDiamondsCollected(), m_game.GetCurrentLevel().GetRedDiamondCount(),						
 						    (m_game.GetCurrentLevel().IsPerfect()) ? 
-							Game.GameTaskParam.TASK_FINISH_PERFECT : Game.GameTaskParam.TASK_FINISH, m_bossMap, "0-0", 0, false);
+							Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED, m_bossMap, "0-0", 0, false);
 					}
 				}
 			}

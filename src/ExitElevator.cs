@@ -147,7 +147,7 @@ public class ExitElevator : LevelObject {
 				Game.GetGame().StartSubLevel("classic_start",
                     "8-10",
 					0, 1, (Game.GetGame().GetCurrentLevel().IsPerfect()) ? 
-					Game.GameTaskParam.TASK_FINISH_PERFECT : Game.GameTaskParam.TASK_FINISH, m_target, "0-0", 0, false);
+					Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED, m_target, "0-0", 0, false);
 			}
 			else
 			{
@@ -156,7 +156,7 @@ public class ExitElevator : LevelObject {
 					Game.GetGame().GetCurrentLevel().GetRedDiamondsCollected(), 
 					Game.GetGame().GetCurrentLevel().GetRedDiamondCount(),						
 					(Game.GetGame().GetCurrentLevel().IsPerfect()) ? 
-					Game.GameTaskParam.TASK_FINISH_PERFECT : Game.GameTaskParam.TASK_FINISH, m_target, "0-0", 0, false);	
+					Game.GameTaskParam.LEVEL_FINISHED_PERFECT : Game.GameTaskParam.LEVEL_FINISHED, m_target, "0-0", 0, false);	
 			}
 				
 		}

@@ -254,6 +254,7 @@ public class Game : MonoBehaviour , InputListener {
         // One slot per UniversalButtons entry plus one. PreMappedInput increments its index before
         // using it, so entries use slots 1..Count and slot 0 stays unused. The size is fixed from
         // the list's count at this moment.
+        SetupPreMappedButtons();
         DeltaUniversalButtons = new float[UniversalButtons.Count + 1];
         // Keeps the screen awake during play; OnApplicationPause restores the system setting while
         // the game is in the background.
@@ -378,6 +379,7 @@ public class Game : MonoBehaviour , InputListener {
         // Applies any state change requested since the last frame before the per-state work below
         // runs.
         UpdateStateChanges();
+        PreMappedInput(UniversalButtons);
         switch (m_state)
         {
             // When a level name is stored in the progress, the game pauses and fades to the pause
@@ -470,15 +472,15 @@ public class Game : MonoBehaviour , InputListener {
                 // mapping is not reported twice.
                 if (Input.GetKeyDown(button.ButtonKey) && !ControlsLayout.GetKeys().ContainsValue(button.ButtonKey))
                 {
-                    if (MyController.GetListener() == (InputListener)m_worldMap)
+                    if (MyController.GetListener() == (DPadListener)m_worldMap)
                     {
                         m_worldMap.OnPadPress(button.InGameKey);
                     }
-                    else if (MyController.GetListener() == (InputListener)m_menu)
+                    else if (MyController.GetListener() == (DPadListener)m_menu)
                     {
                         m_menu.OnPadPress(button.InGameKey);
                     }
-                    else if (MyController.GetListener() == (InputListener)m_level)
+                    else if (MyController.GetListener() == (DPadListener)m_level)
                     {
                         // For the level, the held state is also stored on the controller, so code
                         // that polls keys sees the key as down until the matching key up.
@@ -492,7 +494,7 @@ public class Game : MonoBehaviour , InputListener {
                 // -20. Other keys on the map get a normal release.
                 if (Input.GetKeyUp(button.ButtonKey) && !ControlsLayout.GetKeys().ContainsValue(button.ButtonKey))
                 {
-                    if (MyController.GetListener() == (InputListener)m_worldMap)
+                    if (MyController.GetListener() == (DPadListener)m_worldMap)
                     {
                         if (button.InGameKey == DPadKey.KEY_LOOKDOWN)
                         {
@@ -515,11 +517,11 @@ public class Game : MonoBehaviour , InputListener {
                             m_worldMap.OnPadRelease(button.InGameKey);
                         }
                     }
-                    else if (MyController.GetListener() == (InputListener)m_menu)
+                    else if (MyController.GetListener() == (DPadListener)m_menu)
                     {
                         m_menu.OnPadRelease(button.InGameKey);
                     }
-                    else if (MyController.GetListener() == (InputListener)m_level)
+                    else if (MyController.GetListener() == (DPadListener)m_level)
                     {
                         MyController.SetActiveKey(button.InGameKey, false);
                         m_level.OnPadRelease(button.InGameKey);
@@ -542,15 +544,15 @@ public class Game : MonoBehaviour , InputListener {
                         // key.
                         if (!IsAxisUsed(button.InGameKey, button))
                         {
-                            if (MyController.GetListener() == (InputListener)m_worldMap)
+                            if (MyController.GetListener() == (DPadListener)m_worldMap)
                             {
                                 m_worldMap.OnPadPress(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_menu)
+                            else if (MyController.GetListener() == (DPadListener)m_menu)
                             {
                                 m_menu.OnPadPress(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_level)
+                            else if (MyController.GetListener() == (DPadListener)m_level)
                             {
                                 m_level.OnPadPress(button.InGameKey);
                             }
@@ -576,15 +578,15 @@ public class Game : MonoBehaviour , InputListener {
                     {
                         if (!IsAxisUsed(button.InGameKey, button))
                         {
-                            if (MyController.GetListener() == (InputListener)m_worldMap)
+                            if (MyController.GetListener() == (DPadListener)m_worldMap)
                             {
                                 m_worldMap.OnPadPress(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_level)
+                            else if (MyController.GetListener() == (DPadListener)m_level)
                             {
                                 m_level.OnPadPress(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_menu)
+                            else if (MyController.GetListener() == (DPadListener)m_menu)
                             {
                                 m_menu.OnPadPress(button.InGameKey);
                             }
@@ -610,15 +612,15 @@ public class Game : MonoBehaviour , InputListener {
                     {
                         if (!IsAxisUsed(button.InGameKey, button))
                         {
-                            if (MyController.GetListener() == (InputListener)m_worldMap)
+                            if (MyController.GetListener() == (DPadListener)m_worldMap)
                             {
                                 m_worldMap.OnPadRelease(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_menu)
+                            else if (MyController.GetListener() == (DPadListener)m_menu)
                             {
                                 m_menu.OnPadRelease(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_level)
+                            else if (MyController.GetListener() == (DPadListener)m_level)
                             {
                                 m_level.OnPadRelease(button.InGameKey);
                             }
@@ -653,15 +655,15 @@ public class Game : MonoBehaviour , InputListener {
                     {
                         if (!IsAxisUsed(button.InGameKey, button))
                         {
-                            if (MyController.GetListener() == (InputListener)m_worldMap)
+                            if (MyController.GetListener() == (DPadListener)m_worldMap)
                             {
                                 m_worldMap.OnPadRelease(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_menu)
+                            else if (MyController.GetListener() == (DPadListener)m_menu)
                             {
                                 m_menu.OnPadRelease(button.InGameKey);
                             }
-                            else if (MyController.GetListener() == (InputListener)m_level)
+                            else if (MyController.GetListener() == (DPadListener)m_level)
                             {
                                 m_level.OnPadRelease(button.InGameKey);
                             }
@@ -1430,7 +1432,7 @@ public class Game : MonoBehaviour , InputListener {
     /// with TASK_START_LEVEL.
     /// </summary>
     public void StartLevel(string levelName, string levelId, int entryId, bool showStartScreen) {
-        if (m_oGui.GetFadeState() == UserInterface.FADE_NONE) {
+        if (m_oGui.GetFadeState() == UserInterface.eFadeState.FADE_NONE) {
             m_showStartScreen = showStartScreen;
             m_entryId = entryId;
             m_currentLevelName = levelName;
@@ -1596,7 +1598,7 @@ public class Game : MonoBehaviour , InputListener {
     /// diamonds are reset and a restart is queued. At 0 lives the game-over path runs instead.
     /// </summary>
     public void RestartCurrentLevel() {
-        if (m_oGui.GetFadeState() == UserInterface.FADE_NONE) {
+        if (m_oGui.GetFadeState() == UserInterface.eFadeState.FADE_NONE) {
             if (GetGameProgress().GetLives() > 0)
             {
                 m_menu.SetLevelStartScreen(GetGame().GetCurrentLevelId(), GetGame().GetGameProgress().GetLives() - 1);
@@ -1837,7 +1839,7 @@ public class Game : MonoBehaviour , InputListener {
     /// RestartCurrentLevel use the same test to ignore calls during a fade.
     /// </summary>
     public bool IsFading() {
-        if (m_oGui.GetFadeState() == UserInterface.FADE_NONE) {
+        if (m_oGui.GetFadeState() == UserInterface.eFadeState.FADE_NONE) {
             return false;
         }
         return true;

@@ -996,13 +996,13 @@ public class GianaLevel : TiledLevel, DPadListener
 							}
 							else
 							{
-								CollisionHandler.Instance.SetCollisionCollType32(px, py, (int)(CB_FLAGS.WALL | CB_FLAGS.TOP_WALL | CB_FLAGS.BOT_WALL));
+								CollisionHandler.Instance.SetCollisionCollType32(px, py, (int)(CollisionType.Collide | CollisionType.Normal | CollisionType.Block));
 							}
 							break;
 						case 1: // wall
 						case 4: // crumbling bridge
 						case 5: // crumbling bridge
-							CollisionHandler.Instance.SetCollisionCollType32(px, py, (int)(CB_FLAGS.WALL | CB_FLAGS.TOP_WALL | CB_FLAGS.BOT_WALL));
+							CollisionHandler.Instance.SetCollisionCollType32(px, py, (int)(CollisionType.Collide | CollisionType.Normal | CollisionType.Block));
 							break;
 						default:
 							// Every other block type gets collision type 64.
@@ -1204,7 +1204,7 @@ public class GianaLevel : TiledLevel, DPadListener
 						case 6: // flag for axis -> end level if not dying
 							// The axe flag tile only reacts to the body box. It ends the level
 							// through DeadlyCollision with code 3.
-							if ((CollisionBoxType)cbox == CollisionBoxType.COLLISION_BOX_BODY)
+							if ((CollisionBoxType)cbox == CollisionBoxType.CBOX_CORE)
 							{
 								m_giana.DeadlyCollision(3);
 							}
@@ -1561,7 +1561,7 @@ public class GianaLevel : TiledLevel, DPadListener
 						{
 							// Collision here is set pixel by pixel over every 32x32 tile of the
 							// rect. This makes up to 1024 calls per tile.
-							CollisionHandler.Instance.SetCollisionCollType32(xpos * TILE_SIZE + xx, ypos * TILE_SIZE + yy, (int)(CB_FLAGS.WALL | CB_FLAGS.BOT_WALL));
+							CollisionHandler.Instance.SetCollisionCollType32(xpos * TILE_SIZE + xx, ypos * TILE_SIZE + yy, (int)(CollisionType.Collide | CollisionType.Normal));
 						}
 					}
 				}
@@ -1599,7 +1599,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
 				if (collidable)
 				{
-					CollisionHandler.Instance.SetCollisionTileCollType(xpos, ypos, (int)(CB_FLAGS.WALL | CB_FLAGS.BOT_WALL));
+					CollisionHandler.Instance.SetCollisionTileCollType(xpos, ypos, (int)(CollisionType.Collide | CollisionType.Normal));
 				}
 			}
 		}
@@ -1803,17 +1803,17 @@ public class GianaLevel : TiledLevel, DPadListener
 						this.OnLevelEvent(LevelEvent.LEVEL_EVENT_ENEMY_KILLED_BY_BULLET);
 					}
 					m_enemies[enemy].SendMessage(
-						(int)Enemy.Message.ENEMY_MESSAGE_HERO_BULLET,
+						(int)Character.MessageType.MESSAGE_DIE,
 						5);
 					return;
 				}
 			}
 
 			Bullet.EnvironmentCollision col = m_bullets[bullet1].CheckEnvironmentCollision();
-			if (col != Bullet.EnvironmentCollision.NO_COLLISION)
+			if (col != Bullet.EnvironmentCollision.NONE)
 			{
 				BulletHit(m_bullets[bullet1], col == Bullet.EnvironmentCollision.WATER_COLLISION ?
-										Bullet.HitTarget.WATER : Bullet.HitTarget.WALL);
+										Bullet.HitTarget.WATER : Bullet.HitTarget.ENVIRONMENT);
 				return;
 			}
 		}

@@ -34,9 +34,9 @@ public class GianaShot : Bullet
 
 		string anim = "fly_";
 		string hit = "hit_enemy_";
-		if (dir == DIR_LEFT)
+		if (dir == (int)BulletDir.LEFT)
 			anim += "l_";
-		else if (dir == DIR_RIGHT)
+		else if (dir == (int)BulletDir.RIGHT)
 			anim += "r_";
 
 		if (index == 1)
@@ -62,12 +62,12 @@ public class GianaShot : Bullet
 
 		GlobalAnimSet set = GetComponent<GlobalAnimSet>();
 		set.SetAnimName("hit", hit);
-		if (dir == DIR_LEFT)
+		if (dir == (int)BulletDir.LEFT)
 		{
 			set.SetAnimName("fly_left", anim);
 			StartAnimation("fly_left");
 		}
-		else if (dir == DIR_RIGHT)
+		else if (dir == (int)BulletDir.RIGHT)
 		{
 			set.SetAnimName("fly_right", anim);
 			StartAnimation("fly_right");
@@ -78,7 +78,7 @@ public class GianaShot : Bullet
 	{
 		// Record the spawn point before the base update moves the bullet, so distance is measured
 		// from where it was created.
-		if (m_state == BulletState.BULLET_CREATED)
+		if (m_state == BulletState.BULLET_START)
 			m_startPosition = m_position;
 	
 		base.UpdateTimed(delta);

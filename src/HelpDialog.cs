@@ -31,7 +31,7 @@ public class HelpDialog : UIDialog
 
         m_parentScreen = (HelpScreen)oScreen;
         
-        UIButton button = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
+        OLD_UIButton button = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
         button.SetSound("bubble_burst_soft");
         CreateTextView(-1, "help");
     }

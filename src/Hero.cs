@@ -578,8 +578,8 @@ public class Hero : Character
 	private void CheckCollectables()
 	{
 		// Samples the collision layer every 10 pixels around the hero. Zero is empty and bit 32 is
-		// excluded. Hits inside the inner box are reported as CBOX_NORMAL and end the scan, while
-		// others are reported as CBOX_HERO.
+		// excluded. Hits inside the inner box are reported as CBOX_CORE and end the scan, while
+		// others are reported as CBOX_EXTENDED.
 		int left = (int) (m_position.x + m_collisionBox.x);
 		int right = left - HERO_COLLECT_RANGE_X;
 		int leftCheck = (int) (right + m_collisionBox.width);
@@ -617,7 +617,7 @@ public class Hero : Character
 					CollisionOccured(CollisionSpecs.COLLISION_COLLECTABLE, 
 						new Vector2(x, y), 
                         collideHandler.GetCollision(x, y),
-                        checkHorizontal ? CollisionBoxType.CBOX_NORMAL : CollisionBoxType.CBOX_HERO);
+                        checkHorizontal ? CollisionBoxType.CBOX_CORE : CollisionBoxType.CBOX_EXTENDED);
 
                     if (checkHorizontal)
 						return;

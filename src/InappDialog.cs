@@ -21,10 +21,10 @@ public class InappDialog : UIDialog
 		
 		m_parentScreen = (InappScreen) oScreen;
 
-		UIButton acButtonMoreApps = CreateButton((int)eButtons.BUTTON_BUY, "more_apps_active", "more_apps");
+		OLD_UIButton acButtonMoreApps = CreateButton((int)eButtons.BUTTON_BUY, "more_apps_active", "more_apps");
 		acButtonMoreApps.SetSound("bubble_burst_soft");  
 		
-		UIButton acButtonBack = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
+		OLD_UIButton acButtonBack = CreateButton((int)eButtons.BUTTON_BACK, "back", "back_active");
 		acButtonBack.SetSound("bubble_burst_soft");  
 	}
 

@@ -87,7 +87,7 @@ public class KeyPicker : MonoBehaviour {
 		// ControlsButton.
 		ControlsButton sender = ((ControlsButton)KeyFoundEvent.Target);
 		
-		if(ControlsLayout.GetControlType(sender.m_button) == ControlsLayout.ControlType.BUTTON)
+		if(ControlsLayout.GetControlType(sender.m_button) == ControlType.KEY)
 		{
 			KeyCode kc = ControlsLayout.GetKey(sender.m_button);
 		
@@ -119,7 +119,7 @@ public class KeyPicker : MonoBehaviour {
 		
 		ControlsButton sender = ((ControlsButton)KeyFoundEvent.Target);
 		
-		if(ControlsLayout.GetControlType(sender.m_button) == ControlsLayout.ControlType.BUTTON)
+		if(ControlsLayout.GetControlType(sender.m_button) == ControlType.KEY)
 		{
 			KeyCode kc = ControlsLayout.GetKey(sender.m_button);
 		

@@ -111,7 +111,7 @@ public class KillerBee : FlyingEnemy
 		Vector2 pos;
 		if (m_movement == FlyMovement.MOVEMENT_LEFT_RIGHT)
 		{
-			dir = Bullet.DIR_DOWN;
+			dir = (int)Bullet.BulletDir.DOWN;
 			
 			// Downward shots start 32 behind the facing direction and 64 below the bee; sideways
 			// shots start 96 ahead.
@@ -120,7 +120,7 @@ public class KillerBee : FlyingEnemy
 		}
 		else
 		{
-			dir = (m_direction == CharacterDirection.DIR_LEFT) ? Bullet.DIR_LEFT : Bullet.DIR_RIGHT;
+			dir = (m_direction == CharacterDirection.DIR_LEFT) ? (int)Bullet.BulletDir.LEFT : (int)Bullet.BulletDir.RIGHT;
 			
 			pos.x = m_position.x + (m_direction == CharacterDirection.DIR_LEFT ? -96 : 96);
 			pos.y = m_position.y - 3.2f;

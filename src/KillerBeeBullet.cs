@@ -14,13 +14,13 @@ public class KillerBeeBullet : Bullet
 		{
 			switch (m_bulletDir)
 			{
-			case DIR_LEFT:
+			case (int)BulletDir.LEFT:
 				gl_anim.SetAnimName("fly", "shot_left");
 				break;
-			case DIR_RIGHT:
+			case (int)BulletDir.RIGHT:
 				gl_anim.SetAnimName("fly", "shot_right");
 				break;
-			case DIR_DOWN:
+			case (int)BulletDir.DOWN:
 				gl_anim.SetAnimName("fly", "shot_down");
 				break;
 			}

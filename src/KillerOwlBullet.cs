@@ -11,7 +11,7 @@ public class KillerOwlBullet : Bullet
 		base.Start();
 		// Starts upwards; DoMove adds 3 per second to y, giving an arc that turns downward.
 		m_directionVector.y = -0.8f;
-		if (m_bulletDir == DIR_LEFT)
+		if (m_bulletDir == (int)BulletDir.LEFT)
 			StartAnimation("fly_left");
 		else
 			StartAnimation("fly_right");

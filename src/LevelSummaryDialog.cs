@@ -44,7 +44,7 @@ public class LevelSummaryDialog : UIDialog
     /// </summary>
     private int m_timeLeft;
     private int m_baseTime;
-    private uint m_baseScore;
+    private int m_baseScore;
 
     /// <summary>
     /// Time.time in milliseconds when waiting began; the waiting state ends one second later.
@@ -99,7 +99,7 @@ public class LevelSummaryDialog : UIDialog
         m_livesString.transform.parent = transform;
 
         // Buttons
-        UIButton goOnButton = CreateButton((int)eButtons.BUTTON_GO_ON, "go_on", "go_on_active");
+        OLD_UIButton goOnButton = CreateButton((int)eButtons.BUTTON_GO_ON, "go_on", "go_on_active");
         goOnButton.SetSound("bubble_burst_soft");
 
         // Positions
@@ -199,9 +199,9 @@ public class LevelSummaryDialog : UIDialog
                     m_summaryState = SummaryState.SUMMARY_FINISHED;
 
                     m_timeLeftString.SetText(Convert.ToString(m_timeLeft));
-                    Game.GetGame().GetGameProgress().SetScore(m_baseScore + (uint)deltaScore);
+                    Game.GetGame().GetGameProgress().SetScore(m_baseScore + deltaScore);
 
-                    if (Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+                    if (Game.GetGame().GetCurrentProfile().PlayerWantsGameServices)
                     {
                         OpenFeintController.SubmitHighscore((int)Game.GetGame().GetGameProgress().GetScore());
                     }
@@ -233,8 +233,8 @@ public class LevelSummaryDialog : UIDialog
 
         m_pointsString.SetText(Convert.ToString(m_baseScore + deltaScore));
         m_timeLeftString.SetText(Convert.ToString(0));
-        Game.GetGame().GetGameProgress().SetScore(m_baseScore + (uint)deltaScore);
-        if (Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+        Game.GetGame().GetGameProgress().SetScore(m_baseScore + deltaScore);
+        if (Game.GetGame().GetCurrentProfile().PlayerWantsGameServices)
         {
             OpenFeintController.SubmitHighscore((int)Game.GetGame().GetGameProgress().GetScore());
         }

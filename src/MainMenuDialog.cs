@@ -43,14 +43,14 @@ public class MainMenuDialog : UIDialog
 		CreateBubbleButton(4, "help", "help_active", 0);
 		CreateBubbleButton(5, "credits", "credits_active", 0);
 		CreateBubbleButton(8, "profile", "profile_active", 0);
-		UIButton uIButton = CreateButton(6, "more_apps", "more_apps_active");
+		OLD_UIButton uIButton = CreateButton(6, "more_apps", "more_apps_active");
 		// The more-apps button stays hidden whenever the profile's player pack flag is set.
 		if (Game.GetGame().GetCurrentProfile().GetPlayerPack())
 		{
 			uIButton.Hide();
 		}
-		UIButton uIButton2 = base.CreateButton(7, "openfeint", "openfeint_active", 2);
-		if (!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+		OLD_UIButton uIButton2 = base.CreateButton(7, "openfeint", "openfeint_active", 2);
+		if (!Game.GetGame().GetCurrentProfile().PlayerWantsGameServices)
 		{
 			uIButton2.Hide();
 		}
@@ -95,7 +95,7 @@ public class MainMenuDialog : UIDialog
 	/// "bubble_play" and "bubble_play_active". It joins the touch container so its releases reach
 	/// OnTouchRelease, and it starts with only the inactive image shown.
 	/// </summary>
-	public UIButton CreateBubbleButton(int id, string inactiveImageName, string activeImageName, int flags)
+	public OLD_UIButton CreateBubbleButton(int id, string inactiveImageName, string activeImageName, int flags)
 	{
 		UIBubbleButton uIBubbleButton = UIBubbleButton.Create("BubbleButton_" + inactiveImageName);
 		uIBubbleButton.transform.parent = base.transform;

@@ -31,17 +31,17 @@ public class PlayDialog : UIDialog
 		base.Init(oScreen);
 		m_parentScreen = (PlayScreen)oScreen;
 		// The ids 0 to 5 passed here match the eButtons ordinals that OnTouchRelease switches on.
-		UIButton uIButton = CreateButton(0, "back", "back_active");
+		OLD_UIButton uIButton = CreateButton(0, "back", "back_active");
 		uIButton.SetSound("bubble_burst_soft");
 		uIButton = CreateBubbleButton(1, "new_game", "new_game_active", 0);
 		uIButton.SetSound("bubble_burst_soft");
-		UIButton uIButton2 = CreateBubbleButton(2, "play_retro_game", "play_retro_game_active", 0);
+		OLD_UIButton uIButton2 = CreateBubbleButton(2, "play_retro_game", "play_retro_game_active", 0);
 		uIButton2.SetSound("bubble_burst_soft");
-		UIButton uIButton3 = CreateButton(3, "continue", "continue_active");
+		OLD_UIButton uIButton3 = CreateButton(3, "continue", "continue_active");
 		uIButton3.SetSound("bubble_burst_soft");
-		UIButton uIButton4 = CreateButton(4, "continue_disabled", "continue_disabled_active");
+		OLD_UIButton uIButton4 = CreateButton(4, "continue_disabled", "continue_disabled_active");
 		uIButton4.SetSound("bubble_burst_soft");
-		UIButton uIButton5 = CreateButton(5, "newworlds", "newworlds_active");
+		OLD_UIButton uIButton5 = CreateButton(5, "newworlds", "newworlds_active");
 		uIButton5.SetSound("bubble_burst_soft");
 		// New worlds is shown only when the player pack flag is set, the reverse of the main
 		// menu's more-apps button.
@@ -62,7 +62,7 @@ public class PlayDialog : UIDialog
 		GetDisplayObject("play_retro_game_disabled").SetUIVisible(false);
 	}
 
-	public UIButton CreateBubbleButton(int id, string inactiveImageName, string activeImageName, int flags)
+	public OLD_UIButton CreateBubbleButton(int id, string inactiveImageName, string activeImageName, int flags)
 	{
 		UIBubbleButton uIBubbleButton = UIBubbleButton.Create("BubbleButton_" + inactiveImageName);
 		uIBubbleButton.transform.parent = base.transform;

@@ -31,22 +31,22 @@ public class ProfileDialog : UIDialog
 		base.Init(oScreen);
 		m_parentScreen = (ProfileScreen)oScreen;
 
-		UIButton oBack = CreateButton((int)eButtons.BUTTON_BACK,"back","back_active");
+		OLD_UIButton oBack = CreateButton((int)eButtons.BUTTON_BACK,"back","back_active");
 		oBack.SetSound("bubble_burst_soft");
 		
-		UIButton oReset = CreateButton((int)eButtons.BUTTON_RESET, "delete", "delete_active");
+		OLD_UIButton oReset = CreateButton((int)eButtons.BUTTON_RESET, "delete", "delete_active");
 		oReset.SetSound("bubble_burst_soft");
 
-		UIButton oAchivBttn = CreateButton((int)eButtons.BUTTON_ACHIVEMENTS, "achievements_off", "achievements_on");
+		OLD_UIButton oAchivBttn = CreateButton((int)eButtons.BUTTON_ACHIVEMENTS, "achievements_off", "achievements_on");
 		oAchivBttn.SetSound("bubble_burst_soft");
 
-        UIButton oOpenFeint = CreateButton((int)eButtons.BUTTON_OPEN_FEINT, "online", "online_active");
+        OLD_UIButton oOpenFeint = CreateButton((int)eButtons.BUTTON_OPEN_FEINT, "online", "online_active");
         oOpenFeint.SetSound("bubble_burst_soft");
 
 
-        UILabel profName = (UILabel)GetObject("profile_name").GetComponent("UILabel");
-        UILabel profScore = (UILabel)GetObject("score").GetComponent("UILabel");
-        UILabel profAchivs = (UILabel)GetObject("achievements").GetComponent("UILabel");
+        OLD_UILabel profName = (OLD_UILabel)GetObject("profile_name").GetComponent("OLD_UILabel");
+        OLD_UILabel profScore = (OLD_UILabel)GetObject("score").GetComponent("OLD_UILabel");
+        OLD_UILabel profAchivs = (OLD_UILabel)GetObject("achievements").GetComponent("OLD_UILabel");
 
 		string prof_stuff = Game.GetGame().GetCurrentProfile().GetName();
         profName.SetText(prof_stuff);
@@ -57,7 +57,7 @@ public class ProfileDialog : UIDialog
 		prof_stuff = Game.GetGame().GetCurrentProfile().GetUnlockedAchievementsNumber().ToString();
 		profAchivs.SetText(prof_stuff);
 		
-		if(!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+		if(!Game.GetGame().GetCurrentProfile().PlayerWantsGameServices)
         {
             profName.SetVisible(false);
 			GetDisplayObject("name").SetUIVisible(false);
@@ -71,7 +71,7 @@ public class ProfileDialog : UIDialog
 		}
 		
 		// turn off the openfeint button if we're disconnected
-		if (!Game.GetGame().GetCurrentProfile().OpenFientEnabled())
+		if (!Game.GetGame().GetCurrentProfile().PlayerWantsGameServices)
 		{
 			oOpenFeint.Hide();
 		}

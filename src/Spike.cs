@@ -27,7 +27,7 @@ public class Spike : LevelObject
 
     public override void CollisionWithHero()
     {
-        // The number passed with the hit type is 3.
-        Game.GetGame().GetCurrentLevel().m_giana.SendMessage(Hittable.HitType.HIT_SPIKE, 3);
+        // Contact sends the die message with the collision param (3).
+        Game.GetGame().GetCurrentLevel().m_giana.SendMessage((int)Character.MessageType.MESSAGE_DIE, (int)Character.MessageParam.PARAM_DIE_COLLISION);
     }
 }

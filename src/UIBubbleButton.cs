@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class UIBubbleButton : UIButton
+public class UIBubbleButton : OLD_UIButton
 {
     /**
     //  

@@ -66,7 +66,7 @@ public class VendingMachine : LevelObject
         // "ready" state.
         m_collidesWithSoda = true;
         SetHeroCollisionBox(m_normalCollisionBox);
-        m_level.SetCollision(m_normalCollision, new Vector2(m_position.x, m_position.y), (int)(CollisionFlags.COLLISION_RESET_RIGHT_JUMPS | CollisionFlags.COLLISION_FORCE));
+        m_level.SetCollision(m_normalCollision, new Vector2(m_position.x, m_position.y), (int)(CollisionType.Collide | CollisionType.Normal));
         LoadAnimations();
         StartAnimation("ready");
     }
@@ -156,7 +156,7 @@ public class VendingMachine : LevelObject
                     // The empty collision is cleared with flags 0 before the normal one is set,
                     // because the empty shape is taller.
                     m_level.SetCollision(m_emptyCollision, new Vector2((int)m_position.x, (int)m_position.y), 0);
-                    m_level.SetCollision(m_normalCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionFlags.COLLISION_RESET_RIGHT_JUMPS | CollisionFlags.COLLISION_FORCE));
+                    m_level.SetCollision(m_normalCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionType.Collide | CollisionType.Normal));
                 }
                 break;
         }
@@ -203,7 +203,7 @@ public class VendingMachine : LevelObject
                 m_vmState = VMState.VM_EMPTY;
                 SetHeroCollisionBox(m_emptyCollisionBox);
                 // Swaps in the empty collision with the same flags as the normal one.
-                m_level.SetCollision(m_emptyCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionFlags.COLLISION_RESET_RIGHT_JUMPS | CollisionFlags.COLLISION_FORCE));
+                m_level.SetCollision(m_emptyCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionType.Collide | CollisionType.Normal));
                 break;
         }
     }
@@ -228,7 +228,7 @@ public class VendingMachine : LevelObject
                     StartAnimation("empty");
                     m_vmState = VMState.VM_EMPTY;
                     SetHeroCollisionBox(m_emptyCollisionBox);
-                    m_level.SetCollision(m_emptyCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionFlags.COLLISION_RESET_RIGHT_JUMPS | CollisionFlags.COLLISION_FORCE));
+                    m_level.SetCollision(m_emptyCollision, new Vector2((int)m_position.x, (int)m_position.y), (int)(CollisionType.Collide | CollisionType.Normal));
 
                 }
 

@@ -676,7 +676,7 @@ public class VirtualDpadController : DPadController
 		
 		if (Game.GetGame().GetCurrentProfile().ClassicControlEnable())
 		{
-			if (touchEvent == TouchEvent.TOUCH_EVENT_PRESS)
+			if (touchEvent == TouchEvent.TOUCH_EVENT_BEGIN)
 			{
 
                 if (IsValidPausePosition(position)) {
@@ -918,7 +918,7 @@ public class VirtualDpadController : DPadController
 		{
 			// non classic controls
 			
-			if(touchEvent == TouchEvent.TOUCH_EVENT_PRESS){
+			if(touchEvent == TouchEvent.TOUCH_EVENT_BEGIN){
 				
 				//get normalized device coordinate of the screen touch position					
 				Vector2 vp = Camera.main.ScreenToViewportPoint(realposition);

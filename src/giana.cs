@@ -212,7 +212,7 @@ public class Giana : Hero
             }
 
             // This bound keeps the right probe strictly inside the gameplay layer width.
-            if (m_position.x + (32) < m_level.GetLayer(Level.LayerType.Layer_GP).GetWidth())
+            if (m_position.x + (32) < m_level.GetLayer(LayerType.Layer_GP).GetWidth())
             {
                 m_level.CollisionBlock(CollisionSpecs.COLLISION_BOTTOM_WALL,
                                         new Vector2(m_position.x + (32), m_position.y + 1.0f),
@@ -895,7 +895,7 @@ public class Giana : Hero
                 {
                     m_level.CollisionBlock(type, new Vector2(m_position.x - (32), m_position.y + 1.0f), 0, CollisionBoxType.CBOX_CORE);
                 }
-                if (m_position.x + (32) < m_level.GetLayer(Level.LayerType.Layer_GP).GetWidth())
+                if (m_position.x + (32) < m_level.GetLayer(LayerType.Layer_GP).GetWidth())
                 {
                     m_level.CollisionBlock(type, new Vector2(m_position.x + (32), m_position.y + 1.0f), 0, CollisionBoxType.CBOX_CORE);
                 }
@@ -1108,7 +1108,7 @@ public class Giana : Hero
 
     protected override void CollectOccured(LevelObject gameObject)
     {
-        if (gameObject.GetFlags() == LevelObject.FLAGS_BALL)
+        if (gameObject.GetFlags() == LevelObject.GAMEOBJ_FLAG_COLLECTABLE)
         {
             m_level.PickupBall(gameObject);
         }
@@ -1210,25 +1210,25 @@ public class Giana : Hero
         {
             switch (message)
             {
-                case GameInput.MS_COLLECTION:
+                case (int)MessageType.MESSAGE_DIE:
                     {
                         switch (param)
                         {
-                            // Game over also removes punk status, so the restart begins in the
+                            // A fall below the level removes punk status, so the restart begins in the
                             // normal form.
-                            case LevelObject.FLAGS_GAME_OVER:
+                            case (int)MessageParam.PARAM_DIE_FALL:
                                 m_game.GetGameProgress().SetPunk(false);
                                 m_game.RestartCurrentLevel();
                             break;
 
                             // punks starts dying immediatelly
-                            case LevelObject.FLAGS_WOODENELEM:
-                                DeadlyCollision(LevelObject.FLAGS_WOODENELEM);
+                            case (int)MessageParam.PARAM_DIE_COLLISION:
+                                DeadlyCollision((int)MessageParam.PARAM_DIE_COLLISION);
                             break;
 
                             // punks starts dying immediatelly
-                            case LevelObject.FLAGS_FIRE:
-                                DeadlyCollision(LevelObject.FLAGS_FIRE);
+                            case (int)MessageParam.PARAM_DIE_FIRE:
+                                DeadlyCollision((int)MessageParam.PARAM_DIE_FIRE);
                             break;
                         }
                         break;
@@ -1476,17 +1476,17 @@ public class Giana : Hero
 
         if (source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE)
         {
-            Game.GetGame().SetKeyVisible(LevelKeys.KEY_BUBBLE_BG, true);
+            Game.GetGame().SetKeyVisible((int)DPadKey.KEY_BUBBLE, true);
             m_bubbleMachineListener = source;
         }
         else
         {
-            Game.GetGame().SetKeyVisible(LevelKeys.KEY_SODA, true);
+            Game.GetGame().SetKeyVisible((int)DPadKey.KEY_SODA, true);
             m_sodaMachineListener = source;
         }
 
         // This repeats the key visibility already set in the branch above.
-        Game.GetGame().SetKeyVisible(source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE ? LevelKeys.KEY_BUBBLE_BG : LevelKeys.KEY_SODA, true);
+        Game.GetGame().SetKeyVisible(source.GetGadgetType() == VendingMachine.GadgetType.GADGET_BUBBLE ? (int)DPadKey.KEY_BUBBLE : (int)DPadKey.KEY_SODA, true);
     }
 
     public void ActivateBubble()
@@ -1528,7 +1528,7 @@ public class Giana : Hero
             // set by GadgetCollected.
             m_inventory[1] = false;
 
-            Game.GetGame().SetKeyVisible(LevelKeys.KEY_BUBBLE_BG, false);
+            Game.GetGame().SetKeyVisible((int)DPadKey.KEY_BUBBLE, false);
             m_bubbleMachineListener.GadgetUsed();
         }
     }
@@ -1552,7 +1552,7 @@ public class Giana : Hero
             // set by GadgetCollected.
             m_inventory[0] = false;
 
-            Game.GetGame().SetKeyVisible(LevelKeys.KEY_SODA, false);
+            Game.GetGame().SetKeyVisible((int)DPadKey.KEY_SODA, false);
             m_sodaMachineListener.GadgetUsed();
            
         }
@@ -1569,7 +1569,7 @@ public class Giana : Hero
         }
 
         // Check for fire death animations
-        if ((m_dead == true) && (m_deathParam == LevelObject.FLAGS_FIRE))
+        if ((m_dead == true) && (m_deathParam == (int)MessageParam.PARAM_DIE_FIRE))
         {
             StartAnimation(m_direction == CharacterDirection.DIR_LEFT ? "die_fire_loop_left" : "die_fire_loop_right");
         }
@@ -1716,7 +1716,7 @@ public class Giana : Hero
 
                 // When the transition ends on the way back to normal, the base deadly collision is
                 // applied once more with the wooden element flag.
-                base.DeadlyCollision(LevelObject.FLAGS_WOODENELEM);
+                base.DeadlyCollision((int)MessageParam.PARAM_DIE_COLLISION);
 
                 break;
 
@@ -1735,7 +1735,7 @@ public class Giana : Hero
     public override void DeadlyCollision(int param)
     {
         // Hits are ignored when already dead or while the base invulnerability bit is set.
-        if (m_dead == true || (m_heroState & HEROSTATE.BINVULNERABLE)==HEROSTATE.BINVULNERABLE)
+        if (m_dead == true || (m_heroState & HERO_BLINKING)==HERO_BLINKING)
         {
             return;
         }
@@ -1786,7 +1786,7 @@ public class Giana : Hero
                 // death state, don't do anything
                 SetState(CharacterState.STATE_INACTIVE);
 
-                if (param == LevelObject.FLAGS_FIRE)
+                if (param == (int)MessageParam.PARAM_DIE_FIRE)
                 {
                     // The fire death start animation has one version for both directions.
                     // AnimationEnd switches to a directional loop.
@@ -1868,11 +1868,11 @@ public class Giana : Hero
     {
         // A deadly object hit while the bubble is ready or flying only bursts the bubble instead
         // of killing the character.
-        if ((LevelgameObject.GetFlags() & LevelObject.FLAGS_DEADLY) == LevelObject.FLAGS_DEADLY &&
+        if ((LevelgameObject.GetFlags() & LevelObject.GAMEOBJ_FLAG_ENEMY) == LevelObject.GAMEOBJ_FLAG_ENEMY &&
             (m_bubbleState == BubbleState.BUBBLE_READY || m_bubbleState == BubbleState.BUBBLE_FLYING))
         {
             BubbleBreak(true);
-            base.DeadlyCollision(LevelObject.FLAGS_WOODENELEM); // break soap as well
+            base.DeadlyCollision((int)MessageParam.PARAM_DIE_COLLISION); // break soap as well
         }
         else
         {

@@ -45,10 +45,12 @@ public enum CollisionSpecs
 /// </summary>
 public enum CollisionType
 {
+	Free = 0,
 	Normal = 1,
 	Slope = 2,
 	Deadly = 4,
 	Invsible = 8,
+	Through = 16,
 	Block = 64,
 	Collide = 32
 }
@@ -200,8 +202,6 @@ public enum MenuState
 	QUIT,
 	STEAMHIGHSCORE
 }
-public delegate void ONCROSSFADE();
-public delegate void ONCROSSFADEEND();
 public enum PathDirection
 {
 	NORTH,
@@ -213,7 +213,8 @@ public delegate string PathFromGUIDDelegate(string path);
 public enum ShopType
 {
 	FULL_VERSION,
-	LEVEL_PACK
+	LEVEL_PACK,
+	HARD_VERSION
 }
 public enum SodaState
 {

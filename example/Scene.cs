@@ -1,0 +1,107 @@
+// The start: builds what the Unity scene held (the objects src finds by name or reads from
+// inspector fields) on the engine stand-in, then runs frames and the script commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+    public static class Scene
+    {
+        // Builds the scene inactive, sets the inspector fields, then activates it so that every
+        // Awake sees its fields set, as in Unity. Game is made first so that its Start runs first.
+        public static void Build()
+        {
+            Engine.Reset();
+            var roots = new List<GameObject>();
+            GameObject New(string name, string tag = null)
+            {
+                var go = new GameObject(name);
+                go.SetActive(false);
+                if (tag != null) go.tag = tag;
+                roots.Add(go);
+                return go;
+            }
+
+            var game = New("Game").AddComponent<Game>();
+            game.GlobalMaterial = new Material((Shader)null);
+            Engine.RunFirst(game);
+
+            var cam = New("Main Camera", "MainCamera").AddComponent<Camera>();
+            cam.orthographicSize = Screen.height / 2f;
+
+            var managers = New("Managers");
+            var player = managers.AddComponent<AudioPlayer>();
+            managers.AddComponent<AudioManager>();
+            managers.AddComponent<Managers>();
+            Fill(player);
+            player.m_xmlAudioFile = (TextAsset)Resources.Load("audio", typeof(TextAsset));
+
+            New("AnimSpriteManager").AddComponent<AnimSpriteManager>();
+            Fill(New("Controls").AddComponent<Controls>());
+            Fill(New("ControlsLayout").AddComponent<ControlsLayout>());
+            Fill(New("LoadingScreen").AddComponent<LoadingScreen>());
+
+            var menu = New("Menu").AddComponent<MenuManager>();
+            Fill(menu, ("m_optionbuttons", 3), ("m_retrobuttons", 33), ("m_playbuttons", 4), ("m_pausebuttons", 4),
+                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1));
+            menu.m_retrolevelgrid.transform.parent = menu.m_retroscreen.transform;
+            foreach (var panel in new[] { menu.m_playscreen, menu.m_levelstart, menu.m_levelcomplete, menu.m_optionscreen,
+                         menu.m_creditsscreen, menu.m_gameover, menu.m_worldmap, menu.m_quitpopup, menu.m_freemiumpopup })
+                panel.SetActive(false);
+            var hud = menu.m_hud.AddComponent<Hud>();
+            Fill(hud);
+            menu.m_hud.SetActive(false);
+            Button(hud.m_pausebutton, menu.gameObject, "ChangeToPause");
+            Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
+            Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
+            Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+
+            foreach (var go in roots) go.SetActive(true);
+        }
+
+        static void Button(GameObject button, GameObject target, string function)
+        {
+            var message = button.AddComponent<UIButtonMessage>();
+            message.target = target;
+            message.functionName = function;
+        }
+
+        // Fills the unset public GameObject and component fields of a scene component with empty
+        // child objects named after the field; arrays get the length the code indexes.
+        public static void Fill(MonoBehaviour component, params (string field, int length)[] lengths)
+        {
+            foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (field.DeclaringType.Assembly == typeof(MonoBehaviour).Assembly && !field.DeclaringType.IsSubclassOf(typeof(MonoBehaviour))) continue;
+                Type type = field.FieldType;
+                if (type.IsArray && IsSceneType(type.GetElementType()))
+                {
+                    if (field.GetValue(component) != null) continue;
+                    int length = 0;
+                    foreach (var l in lengths) if (l.field == field.Name) length = l.length;
+                    var array = Array.CreateInstance(type.GetElementType(), length);
+                    for (int i = 0; i < length; i++) array.SetValue(Child(component, field.Name + i, type.GetElementType()), i);
+                    field.SetValue(component, array);
+                }
+                else if (IsSceneType(type) && (field.GetValue(component) as UnityEngine.Object) == null)
+                    field.SetValue(component, Child(component, field.Name, type));
+            }
+        }
+
+        static bool IsSceneType(Type type)
+        {
+            return type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform));
+        }
+
+        static object Child(MonoBehaviour parent, string name, Type type)
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            if (type == typeof(GameObject)) return go;
+            return go.AddComponent(type);
+        }
+    }
+}

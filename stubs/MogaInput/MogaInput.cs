@@ -1,0 +1,39 @@
+// Stand-in for the MOGA controller plug-in (MogaInput, MOGA_CONTROLLER_VER): no controller is ever connected.
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum MOGA_CONTROLLER_VER
+{
+    MOGA_HARDWARE_NONE = 0,
+    MOGA_HARDWARE_PowerA = 1,
+    MOGA_HARDWARE_PRO = 2
+}
+
+public static class MogaInput
+{
+    public static class ControllerState
+    {
+        public const int Disconnected = 0;
+        public const int Connected = 1;
+        public const int Connecting = 2;
+    }
+
+    public static class ReleaseVersion
+    {
+        public const int Version_100 = (int)MOGA_CONTROLLER_VER.MOGA_HARDWARE_PowerA;
+        public const int Version_163 = (int)MOGA_CONTROLLER_VER.MOGA_HARDWARE_PRO;
+    }
+
+    static readonly Dictionary<KeyCode, int> s_keys = new Dictionary<KeyCode, int>();
+    static readonly Dictionary<string, int> s_axes = new Dictionary<string, int>();
+
+    public static void RegisterInputKey(KeyCode key, int mogaKeyCode) { s_keys[key] = mogaKeyCode; }
+    public static void RegisterInputAxis(string axis, int mogaAxis) { s_axes[axis] = mogaAxis; }
+
+    public static bool GetKeyDown(KeyCode key) { return false; }
+    public static bool GetKeyUp(KeyCode key) { return false; }
+    public static float GetAxis(string axis) { return 0f; }
+
+    public static int GetControllerState() { return ControllerState.Disconnected; }
+    public static int GetControllerSupportedVersion() { return (int)MOGA_CONTROLLER_VER.MOGA_HARDWARE_NONE; }
+}
