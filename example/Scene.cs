@@ -58,6 +58,14 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+            foreach (var (panels, message) in new[] { (menu.Intro, "BlendingFinished"), (menu.Outro, "OutroFinished") })
+            {
+                var blend = panels.AddComponent<BlendUI_Elements>();
+                blend.UI_Elements = new List<UIPanel> { panels.AddComponent<UIPanel>() };
+                blend.FinishedSendMessageReceiver = menu.gameObject;
+                blend.FinishMessage = message;
+                panels.SetActive(false);
+            }
 
             foreach (var go in roots) go.SetActive(true);
         }

@@ -995,7 +995,7 @@ public class Game : MonoBehaviour , InputListener {
                         m_oGui.SetScreen(UserInterface.eScreens.SCREEN_MAINMENU);
                     }                    
                     break;
-                // Both loading states show the loading screen. Its fade-end callback starts the
+                // The loading states show the loading screen. Its fade-end callback starts the
                 // actual load in OnCrossFadeEnd.
                 case GameState.GAME_STATE_LOADING_MAP:
                     m_oGui.SetScreen(UserInterface.eScreens.SCREEN_LOADING, null, OnCrossFadeEndCallback, true);
@@ -1004,6 +1004,7 @@ public class Game : MonoBehaviour , InputListener {
                     m_oGui.SetScreen(UserInterface.eScreens.SCREEN_LOADING, null, OnCrossFadeEndCallback, true);
                     break;
                 case GameState.GAME_STATE_LOADING_CONTINUE_LEVEL:
+                    m_oGui.SetScreen(UserInterface.eScreens.SCREEN_LOADING, null, OnCrossFadeEndCallback, true);
                     break;
                 // The new level is built 0.4 s later by Invoke, while the start music plays and
                 // the level-start screen is shown.
@@ -1263,6 +1264,9 @@ public class Game : MonoBehaviour , InputListener {
                         break;
                     case GameTask.TASK_GOTO_OUTRO:
                         SetState(GameState.GAME_STATE_MAINMENU);
+                        break;
+                    case GameTask.TASK_GOTO_MAINMENU:
+                        SetState(GameState.GAME_STATE_MAINMENU, true);
                         break;
                 }
                 m_task = GameTask.TASK_NONE;
