@@ -40,13 +40,18 @@ namespace Example
             player.m_xmlAudioFile = (TextAsset)Resources.Load("audio", typeof(TextAsset));
 
             New("AnimSpriteManager").AddComponent<AnimSpriteManager>();
+            New("OpenFeintController").AddComponent<OpenFeintController>();
             Fill(New("Controls").AddComponent<Controls>());
             Fill(New("ControlsLayout").AddComponent<ControlsLayout>());
             Fill(New("LoadingScreen").AddComponent<LoadingScreen>());
 
             var menu = New("Menu").AddComponent<MenuManager>();
             Fill(menu, ("m_optionbuttons", 3), ("m_retrobuttons", 33), ("m_playbuttons", 4), ("m_pausebuttons", 4),
-                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1));
+                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1), ("m_shopbuttons", 1));
+            var shop = menu.m_shopbuttons[0].AddComponent<ShopButton>();
+            shop.m_type = ShopType.LEVEL_PACK;
+            shop.m_levelpackid = 1;
+            Fill(shop);
             menu.m_retrolevelgrid.transform.parent = menu.m_retroscreen.transform;
             foreach (var panel in new[] { menu.m_playscreen, menu.m_levelstart, menu.m_levelcomplete, menu.m_optionscreen,
                          menu.m_creditsscreen, menu.m_gameover, menu.m_worldmap, menu.m_quitpopup, menu.m_freemiumpopup })
