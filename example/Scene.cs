@@ -40,7 +40,8 @@ namespace Example
             player.m_xmlAudioFile = (TextAsset)Resources.Load("audio", typeof(TextAsset));
 
             New("AnimSpriteManager").AddComponent<AnimSpriteManager>();
-            Fill(New("Controls").AddComponent<Controls>());
+            Fill(New("Controls").AddComponent<Controls>(), ("m_firesprite", 1), ("m_sodasprite", 1), ("m_gumsprite", 1),
+                 ("m_jumpsprite", 1), ("m_leftsprite", 1), ("m_rightsprite", 1));
             Fill(New("ControlsLayout").AddComponent<ControlsLayout>());
             Fill(New("LoadingScreen").AddComponent<LoadingScreen>());
 
@@ -58,6 +59,11 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+            var jump = (ControlsButton)Child(menu, "JumpKeyButton", typeof(ControlsButton)); // a key remap button
+            jump.gameObject.AddComponent<WobblingButton>();
+            jump.m_button = DPadKey.KEY_JUMP;
+            Fill(jump);
+            Input.SetJoystickNames(Environment.GetEnvironmentVariable("JOYSTICK")?.Split(',')); // a pad plugged in
 
             foreach (var go in roots) go.SetActive(true);
         }

@@ -30,6 +30,35 @@ public class KeyPicker : MonoBehaviour {
 	{
 	}
 	
+	// Polls for the searched key or axis; after a search the menu state comes back once it is released.
+	void Update()
+	{
+		if(m_bshouldsearch)
+		{
+			foreach(KeyCode k in System.Enum.GetValues(typeof(KeyCode)))
+				if((k < KeyCode.Mouse0 || k > KeyCode.Mouse6) && Input.GetKeyDown(k))
+				{
+					if(ControlsLayout.GetDpadKey(k) != DPadKey.KEY_MAX) FlipKeys(k); else FinishSearch(k);
+					return;
+				}
+			for(int i = 1; i <= 10; i++)
+			{
+				string axis = "Joy1 Axis " + i;
+				if(Mathf.Abs(Input.GetAxis(axis)) > 0.5f)
+				{
+					if(ControlsLayout.GetDpadKey(axis) != DPadKey.KEY_MAX) FlipAxis(axis); else FinishSearch(axis);
+					return;
+				}
+			}
+		}
+		else if(m_bcheckforup && !Input.GetKey(m_checkforup) && !Input.GetKeyUp(m_checkforup)
+			&& (m_checkforAxisup == "not set" || Mathf.Abs(Input.GetAxis(m_checkforAxisup)) <= 0.5f))
+		{
+			m_bcheckforup = false;
+			Game.GetGame().GetMenu().CurrentState = m_currentmenu;
+		}
+	}
+	
 	/// <summary>
 	/// Starts the search for the right key.
 	/// </summary>
