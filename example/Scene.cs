@@ -41,7 +41,8 @@ namespace Example
 
             New("AnimSpriteManager").AddComponent<AnimSpriteManager>();
             New("OpenFeintController").AddComponent<OpenFeintController>();
-            Fill(New("Controls").AddComponent<Controls>());
+            Fill(New("Controls").AddComponent<Controls>(), ("m_firesprite", 1), ("m_sodasprite", 1), ("m_gumsprite", 1),
+                 ("m_jumpsprite", 1), ("m_leftsprite", 1), ("m_rightsprite", 1));
             Fill(New("ControlsLayout").AddComponent<ControlsLayout>());
             Fill(New("LoadingScreen").AddComponent<LoadingScreen>());
 
@@ -63,6 +64,11 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+            var jump = (ControlsButton)Child(menu, "JumpKeyButton", typeof(ControlsButton)); // a key remap button
+            jump.gameObject.AddComponent<WobblingButton>();
+            jump.m_button = DPadKey.KEY_JUMP;
+            Fill(jump);
+            Input.SetJoystickNames(Environment.GetEnvironmentVariable("JOYSTICK")?.Split(',')); // a pad plugged in
 
             foreach (var go in roots) go.SetActive(true);
         }
