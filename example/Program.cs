@@ -76,6 +76,8 @@ namespace Example
                 + (level != null ? " red: " + level.GetRedDiamondsCollected() + "/" + level.GetRedDiamondCount() : "")
                 + " score: " + progress.GetScore());
             text.AppendLine("loading screen: " + (MenuManager.LoadingScreenShown ? "shown" : "hidden"));
+            foreach (var source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>())
+                if (source.isPlaying) text.AppendLine("playing " + source.name + " volume " + source.volume);
             foreach (var label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
                 if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
                     text.AppendLine("label " + label.name + ": " + label.text);
