@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Example
@@ -75,6 +76,15 @@ namespace Example
             text.AppendLine("lives: " + progress.GetLives() + " diamonds: " + progress.GetBlueDiamondsCount()
                 + (level != null ? " red: " + level.GetRedDiamondsCollected() + "/" + level.GetRedDiamondCount() : "")
                 + " score: " + progress.GetScore());
+            if (level != null && level.m_giana != null)
+            {
+                Giana hero = level.m_giana;
+                text.AppendLine("hero: " + hero.m_state + " punk " + hero.IsPunk() + " alive " + hero.IsAlive() + " bubble " + hero.m_bubbleState
+                    + " gadgets soda " + hero.HasSoda() + " gum " + hero.HasBubbleGum() + " kills "
+                    + typeof(AchievementsManager).GetField("m_killCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(progress.GetAchievementsManager()));
+                text.AppendLine("objects:" + string.Concat(level.GetGameObjects().Where(o => o != null)
+                    .Select(o => " " + o.GetType().Name + o.GetPosition() + (o.IsColliding() ? "" : "off"))));
+            }
             text.AppendLine("loading screen: " + (MenuManager.LoadingScreenShown ? "shown" : "hidden"));
             foreach (var label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
                 if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))

@@ -506,6 +506,7 @@ public class Hero : Character
 		}
 		
         LevelObject[] gameObjects = GetComponent<CollisionDetection>().TriggerObjArray;
+        m_collisionRect = new Rect(m_position.x + m_collisionBox.x, m_position.y + m_collisionBox.y, m_collisionBox.width, m_collisionBox.height);
         if(gameObjects.Length > 0)
         {
             // Only objects in the list given to SetGameObjects are handled, so that list must be

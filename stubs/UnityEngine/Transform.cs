@@ -29,24 +29,27 @@ namespace UnityEngine
             get { return m_parent == null ? m_localScale : Mul(m_parent.lossyScale, m_localScale); }
         }
 
-        // World position: the parent's world position plus the local position scaled by the parent's world scale.
+        // World position: the parent's world position plus the local position scaled by the parent's world scale
+        // and turned by the parent's world rotation.
         public Vector3 position
         {
-            get { return m_parent == null ? m_localPosition : Add(m_parent.position, Mul(m_parent.lossyScale, m_localPosition)); }
+            get { return m_parent == null ? m_localPosition : Add(m_parent.position, m_parent.rotation * Mul(m_parent.lossyScale, m_localPosition)); }
             set
             {
                 if (m_parent == null) { m_localPosition = value; return; }
-                Vector3 p = m_parent.position, s = m_parent.lossyScale;
-                m_localPosition = new Vector3(Div(value.x - p.x, s.x), Div(value.y - p.y, s.y), Div(value.z - p.z, s.z));
+                Vector3 p = m_parent.position, s = m_parent.lossyScale, v = Inverse(m_parent.rotation) * Add(value, -1f * p);
+                m_localPosition = new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
             }
         }
 
-        // World rotation: rotations of the parents are not composed (src only reads its own rotations).
+        // World rotation: the parents' rotations composed with the local one.
         public Quaternion rotation
         {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
+            get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+            set { m_localRotation = m_parent == null ? value : Inverse(m_parent.rotation) * value; }
         }
+
+        static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
