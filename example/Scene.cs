@@ -40,13 +40,19 @@ namespace Example
             player.m_xmlAudioFile = (TextAsset)Resources.Load("audio", typeof(TextAsset));
 
             New("AnimSpriteManager").AddComponent<AnimSpriteManager>();
-            Fill(New("Controls").AddComponent<Controls>());
+            New("OpenFeintController").AddComponent<OpenFeintController>();
+            Fill(New("Controls").AddComponent<Controls>(), ("m_firesprite", 1), ("m_sodasprite", 1), ("m_gumsprite", 1),
+                 ("m_jumpsprite", 1), ("m_leftsprite", 1), ("m_rightsprite", 1));
             Fill(New("ControlsLayout").AddComponent<ControlsLayout>());
             Fill(New("LoadingScreen").AddComponent<LoadingScreen>());
 
             var menu = New("Menu").AddComponent<MenuManager>();
             Fill(menu, ("m_optionbuttons", 3), ("m_retrobuttons", 33), ("m_playbuttons", 4), ("m_pausebuttons", 4),
-                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1));
+                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1), ("m_shopbuttons", 1));
+            var shop = menu.m_shopbuttons[0].AddComponent<ShopButton>();
+            shop.m_type = ShopType.LEVEL_PACK;
+            shop.m_levelpackid = 1;
+            Fill(shop);
             menu.m_retrolevelgrid.transform.parent = menu.m_retroscreen.transform;
             foreach (var panel in new[] { menu.m_playscreen, menu.m_levelstart, menu.m_levelcomplete, menu.m_optionscreen,
                          menu.m_creditsscreen, menu.m_gameover, menu.m_worldmap, menu.m_quitpopup, menu.m_freemiumpopup })
@@ -58,6 +64,11 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+            var jump = (ControlsButton)Child(menu, "JumpKeyButton", typeof(ControlsButton)); // a key remap button
+            jump.gameObject.AddComponent<WobblingButton>();
+            jump.m_button = DPadKey.KEY_JUMP;
+            Fill(jump);
+            Input.SetJoystickNames(Environment.GetEnvironmentVariable("JOYSTICK")?.Split(',')); // a pad plugged in
 
             foreach (var go in roots) go.SetActive(true);
         }
