@@ -83,7 +83,7 @@ namespace Example
                     + " gadgets soda " + hero.HasSoda() + " gum " + hero.HasBubbleGum() + " kills "
                     + typeof(AchievementsManager).GetField("m_killCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(progress.GetAchievementsManager()));
                 text.AppendLine("objects:" + string.Concat(level.GetGameObjects().Where(o => o != null)
-                    .Select(o => " " + o.GetType().Name + o.GetPosition() + (o.IsColliding() ? "" : "off"))));
+                    .Select(o => " " + o.GetType().Name + o.GetPosition() + (o.IsColliding() ? "" : " off"))));
             }
             text.AppendLine("loading screen: " + (MenuManager.LoadingScreenShown ? "shown" : "hidden"));
             foreach (var source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>())

@@ -69,7 +69,7 @@ namespace UnityEngine
             s_behaviours.Insert(0, b);
         }
 
-        // Forgets the whole scene, the asset cache and the clock (a fresh start for each test).
+        // Forgets the whole scene, the asset cache, the input and the clock (a fresh start for each test).
         public static void Reset()
         {
             foreach (GameObject g in s_scene) MarkDestroyed(g);
@@ -79,6 +79,7 @@ namespace UnityEngine
             s_invokes.Clear();
             s_destroyQueue.Clear();
             Physics2D.Reset();
+            Input.Reset();
             Resources.ClearCache();
             s_frame = 0;
             s_time = 0;

@@ -112,6 +112,9 @@ namespace UnityEngine
         public static void SetJoystickNames(string[] names) { s_joysticks = names == null ? new string[0] : (string[])names.Clone(); }
         public static void SetTouches(params Touch[] touches) { s_touches = new List<Touch>(touches); }
 
+        // A fresh start (Engine.Reset): no key held, no touch.
+        internal static void Reset() { s_held.Clear(); s_down.Clear(); s_up.Clear(); s_typed.Clear(); s_touches.Clear(); }
+
         // Called by the engine at the end of each frame: edges last one frame, ended touches go, the rest stand still.
         internal static void NextFrame()
         {
