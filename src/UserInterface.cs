@@ -329,6 +329,7 @@ public class UserInterface : MonoBehaviour
 	            {
 					
 		            ReleaseScreen();
+		            m_screen = InappScreen.Create();
 					m_screen.transform.parent = this.transform;
 					m_screen.Init();
 					
@@ -364,6 +365,7 @@ public class UserInterface : MonoBehaviour
 				case eScreens.SCREEN_HELP:
 				{
 		            ReleaseScreen();
+		            m_screen = HelpScreen.Create();
 					
 					m_screen.transform.parent = this.transform;
 					m_screen.Init();
@@ -374,6 +376,7 @@ public class UserInterface : MonoBehaviour
 				case eScreens.SCREEN_CREDITS:
 				{		             
 		            ReleaseScreen();
+		            m_screen = CreditsScreen.Create();
 					
 					m_screen.transform.parent = this.transform;
 					m_screen.Init();
@@ -384,6 +387,7 @@ public class UserInterface : MonoBehaviour
 	            case eScreens.SCREEN_STARTUP:
 	            {
 		            ReleaseScreen();
+		            m_screen = StartupScreen.Create();
 					
 					m_screen.transform.parent = this.transform;
 					m_screen.Init();
@@ -432,6 +436,7 @@ public class UserInterface : MonoBehaviour
 	            case eScreens.SCREEN_PROFILE:
 	            {
 		            ReleaseScreen();
+		            m_screen = ProfileScreen.Create();
 					
 					m_screen.transform.parent = this.transform;
 					m_screen.Init();

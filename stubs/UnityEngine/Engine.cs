@@ -107,7 +107,7 @@ namespace UnityEngine
                 if (value == null) value = pt.IsValueType ? Activator.CreateInstance(pt) : null;
                 else if (!pt.IsInstanceOfType(value))
                 {
-                    try { value = pt.IsEnum ? Enum.ToObject(pt, value) : Convert.ChangeType(value, pt); }
+                    try { value = pt.IsEnum ? (value is string s ? Enum.Parse(pt, s) : Enum.ToObject(pt, value)) : Convert.ChangeType(value, pt); }
                     catch (Exception) { Debug.LogError("Failed to call function " + m.Name + " of class " + m.DeclaringType.Name + ": wrong parameter type"); return null; }
                 }
                 args = new[] { value };
