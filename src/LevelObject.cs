@@ -159,8 +159,8 @@ public class LevelObject : MonoBehaviour, AnimationListener {
 		if (this == null)
 			return;
 		
-		// Stored before any early return, so on the legacy path GetCurrentAnimationName reports
-		// the requested name even if nothing was played.
+		// Stored before any early return; with a GlobalAnimSet the set's own name replaces it
+		// below, the name GetCurrentAnimationName reports on the Animator path too.
 		m_currentAnimName = name;
 		
 		GlobalAnimSet globalAnim;
@@ -175,7 +175,7 @@ public class LevelObject : MonoBehaviour, AnimationListener {
 		// A GlobalAnimSet maps the logical name to the set's own name. Without one, Animator
 		// objects play nothing and legacy objects use the name unchanged.
 		if (globalAnim != null) {
-			animSetAnimName = globalAnim.GetAnimName(name);
+			m_currentAnimName = animSetAnimName = globalAnim.GetAnimName(name);
 		}
 		else if (NewAnim) {
 			return;
