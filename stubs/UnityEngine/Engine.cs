@@ -69,7 +69,7 @@ namespace UnityEngine
             s_behaviours.Insert(0, b);
         }
 
-        // Forgets the whole scene, the held input, the asset cache and the clock (a fresh start for each test).
+        // Forgets the whole scene, the asset cache, the input and the clock (a fresh start for each test).
         public static void Reset()
         {
             foreach (GameObject g in s_scene) MarkDestroyed(g);
@@ -108,7 +108,7 @@ namespace UnityEngine
                 if (value == null) value = pt.IsValueType ? Activator.CreateInstance(pt) : null;
                 else if (!pt.IsInstanceOfType(value))
                 {
-                    try { value = pt.IsEnum ? Enum.ToObject(pt, value) : Convert.ChangeType(value, pt); }
+                    try { value = pt.IsEnum ? (value is string s ? Enum.Parse(pt, s) : Enum.ToObject(pt, value)) : Convert.ChangeType(value, pt); }
                     catch (Exception) { Debug.LogError("Failed to call function " + m.Name + " of class " + m.DeclaringType.Name + ": wrong parameter type"); return null; }
                 }
                 args = new[] { value };
