@@ -1237,7 +1237,8 @@ public class Game : MonoBehaviour , InputListener {
                 }
                 m_task = GameTask.TASK_NONE;
                 break;
-            // From play, the task picks game over, summary, map, another level, restart or pause.
+            // From play, the task picks game over, summary, map, another level, restart, pause or the
+            // main menu (after the outro).
             // The outro case sets the menu state without applying it, so the next Update applies
             // it and shows the credits.
             case GameState.GAME_STATE_PLAY:

@@ -111,6 +111,9 @@ namespace GameTests
             Assert.True(Menu.m_creditsscreen.activeSelf);
             Wait(1850);
             Assert.Equal(Game.GameState.GAME_STATE_MAINMENU, State);
+            Assert.Equal(UserInterface.eScreens.SCREEN_CREDITS, UserInterface.GetGui().GetCurrentScreenId());
+            Run("touch 50 78", "wait 35");   // the credits screen's back button
+            Assert.Equal(UserInterface.eScreens.SCREEN_MAINMENU, UserInterface.GetGui().GetCurrentScreenId());
         }
 
         [Fact]
