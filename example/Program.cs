@@ -88,6 +88,8 @@ namespace Example
             text.AppendLine("loading screen: " + (MenuManager.LoadingScreenShown ? "shown" : "hidden"));
             foreach (var source in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>())
                 if (source.isPlaying) text.AppendLine("playing " + source.name + " volume " + source.volume);
+            foreach (var line in UnityEngine.Object.FindObjectsOfType(typeof(GlFontString)).Cast<GlFontString>())
+                if (line.gameObject.activeInHierarchy && !string.IsNullOrEmpty(line.m_text)) text.AppendLine("text: " + line.m_text);
             foreach (var label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
                 if (label.enabled && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
                     text.AppendLine("label " + label.name + ": " + label.text);

@@ -35,13 +35,8 @@ namespace GameTests
             try { StartAgain(); } finally { Environment.SetEnvironmentVariable("LANGUAGE", system); }
             Assert.Equal("fr", Localization.instance.currentLanguage);
             PlayGrass01();
-            var sign = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/tutorialsign", typeof(GameObject)));
-            sign.transform.parent = TheGame.GetCurrentLevel().transform;   // as the level builds its objects
-            sign.GetComponent<TutorialSign>().Parse(XMLParser.Parse(
-                "<object x='96' y='672'><properties><property name='tutorialidx' value='5'/></properties></object>").GetNode("object>0"));
-            Wait(10);
-            var balloon = sign.GetComponentInChildren<TutorialSignBalloon>();
-            Assert.True(balloon.IsShown());
+            Run("keydown RightArrow", "wait 25", "keyup RightArrow", "wait 30");   // to the sign at x 300
+            var balloon = (TutorialSignBalloon)UnityEngine.Object.FindObjectsOfType(typeof(TutorialSignBalloon))[0];
             var lines = UnityEngine.Object.FindObjectsOfType(typeof(GlFontString)).Cast<GlFontString>()
                 .Where(s => s.transform.parent == balloon.transform).Select(s => s.m_text).ToList();
             Assert.True(lines.Count > 1);
