@@ -46,6 +46,7 @@ public class ShopManager : MonoBehaviour {
 
 	public static void Restore()
 	{
+		GoogleIAB.queryInventory(new string[]{"lvlpack_1"} );
 	}
 
 	void OnBillingSupported()

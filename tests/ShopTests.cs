@@ -37,6 +37,7 @@ namespace GameTests
             Assert.Equal(MenuState.SHOP, Menu.CurrentState);
             Assert.Contains("Buying lvlpack_1", log);
             Assert.Contains("purchase of lvlpack_1 failed", log);
+            Assert.Contains("queryInventory(lvlpack_1): no purchases", log);   // the restore asks the store again
             Assert.Contains("purchaseFailed: lvlpack_1", Log(() => InappScreen.Create().Buy()));
             Assert.False(profile.IsLevelPackUnlocked(1) || profile.GetPlayerPack());
             Assert.Equal(0, PlayerPrefs.GetInt("LevelPack1", 0));
