@@ -339,6 +339,9 @@ public class AnimSprite : MonoBehaviour
      void AnimFrameDelegate( SpriteBase sprite, int frame  ) {
         if (m_animListener != null)
         {
+            // Frame 0 comes round again when a looping animation restarts.
+            if (frame == 0)
+                m_animListener.AnimationRestart();
             m_animListener.AnimationNextFrame(0);
         }
     }
