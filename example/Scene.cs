@@ -94,7 +94,7 @@ namespace Example
         {
             foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (field.DeclaringType.Assembly == typeof(MonoBehaviour).Assembly && !field.DeclaringType.IsSubclassOf(typeof(MonoBehaviour))) continue;
+                if (field.DeclaringType.Assembly == typeof(MonoBehaviour).Assembly) continue;   // the engine's own fields
                 Type type = field.FieldType;
                 if (type.IsArray && IsSceneType(type.GetElementType()))
                 {
