@@ -1,15 +1,13 @@
 /*
  * One animated map tile. The tileset's tile properties give its frame count, the sheet offset
- * between two frames, the frame duration in ms and the mode (0 loops, 1 runs forth and back).
- * TileLayerGroup asks it each update for a new sheet index and rewrites the quad's UVs.
+ * between two frames, the frame duration in ms and the mode (0: the frames loop, the only mode
+ * the data uses). TileLayerGroup asks it each update for a new sheet index and rewrites the
+ * quad's UVs.
  */
 using UnityEngine;
 
 public class AnimTile
 {
-    public const int MODE_LOOP = 0;
-    public const int MODE_PINGPONG = 1;
-
     public Mesh m_Mesh;
     public int m_vertexIdx;
 
@@ -17,10 +15,8 @@ public class AnimTile
     private int m_frames = 1;
     private int m_offset = 1;
     private int m_duration = 100;
-    private int m_mode = MODE_LOOP;
 
     private int m_frame;
-    private int m_step = 1;
     // -1 until the first Update, which starts the clock of frame 0.
     private long m_lastChange = -1;
 
@@ -39,19 +35,17 @@ public class AnimTile
         m_frames = frames;
         m_offset = offset;
         m_duration = duration;
-        m_mode = mode;
     }
 
     public void Reset()
     {
         m_frame = 0;
-        m_step = 1;
         m_lastChange = -1;
     }
 
     /// <summary>
-    /// True when the frame changed, with tilesheetIndex = tile + frame * offset. Frames missed
-    /// during a long update are skipped over, so the animation keeps to the clock.
+    /// True when the frame changed, with tilesheetIndex = tile + frame * offset: one frame per
+    /// duration, looping.
     /// </summary>
     public bool Update(ref int tilesheetIndex)
     {
@@ -67,25 +61,8 @@ public class AnimTile
         if (now - m_lastChange < m_duration)
             return false;
 
-        long steps = (now - m_lastChange) / m_duration;
-        m_lastChange += steps * m_duration;
-        // Only the steps past whole cycles matter: a cycle is frames long when looping and
-        // 2 * (frames - 1) forth and back.
-        long cycle = (m_mode == MODE_PINGPONG) ? 2 * (m_frames - 1) : m_frames;
-        for (long i = 0; i < steps % cycle; i++)
-        {
-            if (m_mode == MODE_PINGPONG)
-            {
-                if (m_frame + m_step < 0 || m_frame + m_step >= m_frames)
-                    m_step = -m_step;
-                m_frame += m_step;
-            }
-            else
-            {
-                m_frame = (m_frame + 1) % m_frames;
-            }
-        }
-
+        m_lastChange = now;
+        m_frame = (m_frame + 1) % m_frames;
         tilesheetIndex = m_tile + m_frame * m_offset;
         return true;
     }

@@ -36,17 +36,35 @@ public class KeyPicker : MonoBehaviour {
 		if(m_bshouldsearch)
 		{
 			foreach(KeyCode k in System.Enum.GetValues(typeof(KeyCode)))
+			{
 				if((k < KeyCode.Mouse0 || k > KeyCode.Mouse6) && Input.GetKeyDown(k))
 				{
-					if(ControlsLayout.GetDpadKey(k) != DPadKey.KEY_MAX) FlipKeys(k); else FinishSearch(k);
+					if(ControlsLayout.GetDpadKey(k) != DPadKey.KEY_MAX)
+					{
+						FlipKeys(k);
+					}
+					else
+					{
+						FinishSearch(k);
+					}
 					return;
 				}
+			}
+			
 			for(int i = 1; i <= 10; i++)
 			{
 				string axis = "Joy1 Axis " + i;
+				
 				if(Mathf.Abs(Input.GetAxis(axis)) > 0.5f)
 				{
-					if(ControlsLayout.GetDpadKey(axis) != DPadKey.KEY_MAX) FlipAxis(axis); else FinishSearch(axis);
+					if(ControlsLayout.GetDpadKey(axis) != DPadKey.KEY_MAX)
+					{
+						FlipAxis(axis);
+					}
+					else
+					{
+						FinishSearch(axis);
+					}
 					return;
 				}
 			}
@@ -55,6 +73,7 @@ public class KeyPicker : MonoBehaviour {
 			&& (m_checkforAxisup == "not set" || Mathf.Abs(Input.GetAxis(m_checkforAxisup)) <= 0.5f))
 		{
 			m_bcheckforup = false;
+			
 			Game.GetGame().GetMenu().CurrentState = m_currentmenu;
 		}
 	}

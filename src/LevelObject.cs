@@ -160,7 +160,7 @@ public class LevelObject : MonoBehaviour, AnimationListener {
 			return;
 		
 		// Stored before any early return; with a GlobalAnimSet the set's own name replaces it
-		// below, the name GetCurrentAnimationName reports on the Animator path too.
+		// below.
 		m_currentAnimName = name;
 		
 		GlobalAnimSet globalAnim;

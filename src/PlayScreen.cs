@@ -1,28 +1,11 @@
 /*
- * Hosts the play selection. Init creates a PlayDialog under this object, loads its layout and
- * initialises it with this screen; the dialog calls back for back, retro mode and, when the
- * profile already holds progress, the profile screen where it can be reset before a new game.
+ * The screen a PlayDialog calls back into: back, retro mode and, when the profile already holds
+ * progress, the profile screen where it can be reset before a new game.
  */
 using UnityEngine;
 
 public class PlayScreen : UIScreen
 {
-    public static PlayScreen Create()
-    {
-        GameObject newGOBranch = new GameObject("PlayScreen");
-        return ((PlayScreen)newGOBranch.AddComponent(typeof(PlayScreen)));
-    }
-
-    public override void Init()
-    {
-        base.Init();
-
-        m_currentDialog = PlayDialog.Create();
-        m_currentDialog.transform.parent = transform;
-        m_currentDialog.Load("interface/play_screen/play_screen");
-        m_currentDialog.Init(this);
-    }
-
     public void Back()
     {
         UserInterface.GetGui().SetScreen(UserInterface.eScreens.SCREEN_MAINMENU);

@@ -332,7 +332,10 @@ public class TiledLayer : MonoBehaviour {
 
 	// Update is called once per frame
 	public void Update () {
-		for (int i = 0; i < m_tiledLayerGroups.Count; i++) m_tiledLayerGroups[i].Update();
+		for (int i = 0; i < m_tiledLayerGroups.Count; ++i)
+		{
+			m_tiledLayerGroups[i].Update();
+		}
 	}
 
     /// <summary>

@@ -1,5 +1,4 @@
 // Stand-in for the MOGA controller plug-in (MogaInput, MOGA_CONTROLLER_VER): no controller is ever connected.
-using System.Collections.Generic;
 using UnityEngine;
 
 public enum MOGA_CONTROLLER_VER
@@ -24,11 +23,9 @@ public static class MogaInput
         public const int Version_163 = (int)MOGA_CONTROLLER_VER.MOGA_HARDWARE_PRO;
     }
 
-    static readonly Dictionary<KeyCode, int> s_keys = new Dictionary<KeyCode, int>();
-    static readonly Dictionary<string, int> s_axes = new Dictionary<string, int>();
-
-    public static void RegisterInputKey(KeyCode key, int mogaKeyCode) { s_keys[key] = mogaKeyCode; }
-    public static void RegisterInputAxis(string axis, int mogaAxis) { s_axes[axis] = mogaAxis; }
+    // With no controller there is nothing to map a key or an axis to.
+    public static void RegisterInputKey(KeyCode key, int mogaKeyCode) { }
+    public static void RegisterInputAxis(string axis, int mogaAxis) { }
 
     public static bool GetKeyDown(KeyCode key) { return false; }
     public static bool GetKeyUp(KeyCode key) { return false; }

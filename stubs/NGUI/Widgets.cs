@@ -15,7 +15,6 @@ public class UILabel : UIWidget
 public class UISprite : UIWidget
 {
     public UIAtlas atlas;
-    public string spriteName;
 }
 
 public class UISlicedSprite : UISprite { }

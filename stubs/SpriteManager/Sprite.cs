@@ -133,7 +133,6 @@ public class SpriteBase : SpriteRoot
 
     public void AddAnimation(UVAnimation_Multi anim) { animations.Add(anim); }
     public UVAnimation_Multi GetCurAnim() { return curAnim; }
-    public bool IsAnimating() { return animating; }
     public void SetAnimCompleteDelegate(AnimCompleteDelegate d) { animCompleteDelegate = d; }
     public void SetAnimFrameDelegate(AnimFrameDelegate d) { animFrameDelegate = d; }
 
@@ -152,8 +151,6 @@ public class SpriteBase : SpriteRoot
         animating = true;
         ApplyFrame(anim.GetCurrentFrame());
     }
-
-    public void StopAnim() { animating = false; }
 
     // One frame per 1/framerate seconds of engine time; at the end of a non-looping animation the complete delegate runs once.
     protected void Update()

@@ -27,7 +27,6 @@ public class UVAnimation
     protected int curFrame;
 
     public void SetAnim(SPRITE_FRAME[] anim) { frames = anim; curFrame = 0; }
-    public int GetFrameCount() { return frames.Length; }
     public int GetCurPosition() { return curFrame; }
     public void SetCurrentFrame(int f) { curFrame = f; }
     public SPRITE_FRAME GetCurrentFrame() { return frames.Length == 0 ? new SPRITE_FRAME(0) : frames[curFrame]; }

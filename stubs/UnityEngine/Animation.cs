@@ -23,9 +23,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        readonly string m_name;
-        public AnimatorStateInfo(string name, float normalizedTime) { m_name = name; this.normalizedTime = normalizedTime; }
-        public bool IsName(string name) { return name == m_name; }
+        public AnimatorStateInfo(float normalizedTime) { this.normalizedTime = normalizedTime; }
         public float normalizedTime { get; }
     }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { m_bools[name] = value; }
-        public bool GetBool(string name) { return m_bools.TryGetValue(name, out bool v) && v; }
 
         public void Play(string stateName) { m_state = stateName; m_start = Time.time; }
 
@@ -77,7 +74,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
             AnimationClip c = Current;
-            return new AnimatorStateInfo(m_state ?? c?.name, (Time.time - m_start) / (c == null || c.length <= 0 ? 1f : c.length));
+            return new AnimatorStateInfo((Time.time - m_start) / (c == null || c.length <= 0 ? 1f : c.length));
         }
     }
 

@@ -4,23 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum SystemLanguage
-    {
-        Chinese = 6, Czech = 7, Danish = 8, Dutch = 9, English = 10, Finnish = 13, French = 14, German = 15, Greek = 16, Hungarian = 18,
-        Italian = 21, Japanese = 22, Korean = 23, Norwegian = 26, Polish = 27, Portuguese = 28, Russian = 30, Spanish = 34, Swedish = 35, Turkish = 37
-    }
+    public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Spanish = 34 }
 
     public static class Application
     {
         static readonly Dictionary<string, SystemLanguage> s_languages = new Dictionary<string, SystemLanguage>
         {
-            { "zh", SystemLanguage.Chinese }, { "cs", SystemLanguage.Czech }, { "da", SystemLanguage.Danish }, { "nl", SystemLanguage.Dutch },
-            { "fi", SystemLanguage.Finnish }, { "fr", SystemLanguage.French }, { "de", SystemLanguage.German }, { "el", SystemLanguage.Greek },
-            { "hu", SystemLanguage.Hungarian }, { "it", SystemLanguage.Italian }, { "ja", SystemLanguage.Japanese }, { "ko", SystemLanguage.Korean },
-            { "nb", SystemLanguage.Norwegian }, { "no", SystemLanguage.Norwegian }, { "pl", SystemLanguage.Polish }, { "pt", SystemLanguage.Portuguese },
-            { "ru", SystemLanguage.Russian }, { "es", SystemLanguage.Spanish }, { "sv", SystemLanguage.Swedish }, { "tr", SystemLanguage.Turkish },
+            { "fr", SystemLanguage.French }, { "de", SystemLanguage.German }, { "it", SystemLanguage.Italian }, { "es", SystemLanguage.Spanish },
         };
 
         // A desktop player: the mouse stands for the finger and no device-only paths are taken.
@@ -70,13 +62,11 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1024;
-        public static int height { get; private set; } = 768;
+        public static int width { get; } = 1024;
+        public static int height { get; } = 768;
         public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool showCursor { get { return Cursor.visible; } set { Cursor.visible = value; } }
-
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum CursorMode { Auto, ForceSoftware }

@@ -12,8 +12,6 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return 1f / 60f; } }
         public static float time { get { return (float)Engine.s_time; } }
         public static float timeSinceLevelLoad { get { return (float)Engine.s_time; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.s_time; } }
-        public static int frameCount { get { return Engine.s_frame; } }
     }
 
     // The frame loop. Each Step: Start (for components enabled since the last frame, in the order they
@@ -33,7 +31,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, double>> s_destroyQueue = new List<KeyValuePair<Object, double>>();
         const double Eps = 1e-6;
 
-        class Invocation { public MonoBehaviour mb; public string name; public double due, repeat; public bool done; }
+        class Invocation { public MonoBehaviour mb; public string name; public double due; public bool done; }
 
         public static void Step()
         {
@@ -222,9 +220,9 @@ namespace UnityEngine
             s_coroutines.RemoveAll(c => c.m_done);
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour mb, string name, float time)
         {
-            s_invokes.Add(new Invocation { mb = mb, name = name, due = s_time + time, repeat = repeat });
+            s_invokes.Add(new Invocation { mb = mb, name = name, due = s_time + time });
         }
 
         internal static void CancelInvoke(MonoBehaviour mb, string name)
@@ -246,8 +244,7 @@ namespace UnityEngine
                 if (inv.done) continue;
                 if (inv.mb.m_destroyed) { inv.done = true; continue; }
                 if (s_time + Eps < inv.due) continue;
-                if (inv.repeat < 0) inv.done = true;
-                else inv.due += inv.repeat;
+                inv.done = true;
                 MethodInfo m = null;
                 foreach (MethodInfo x in Messages.Find(inv.mb.GetType(), inv.name))
                     if (x.GetParameters().Length == 0) m = x;

@@ -74,7 +74,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static readonly StringBuilder s_typed = new StringBuilder();
-        static List<Touch> s_touches = new List<Touch>();
         static string[] s_joysticks = new string[0];
         static readonly Dictionary<string, KeyCode> s_names = new Dictionary<string, KeyCode>
         {
@@ -110,24 +109,16 @@ namespace UnityEngine
         public static void SetMouse(Vector3 position, int button, bool down) { mousePosition = position; SetKey(KeyCode.Mouse0 + button, down); }
         public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
         public static void SetJoystickNames(string[] names) { s_joysticks = names == null ? new string[0] : (string[])names.Clone(); }
-        public static void SetTouches(params Touch[] touches) { s_touches = new List<Touch>(touches); }
 
-        // A fresh start (Engine.Reset): no key held, no touch.
-        internal static void Reset() { s_held.Clear(); s_down.Clear(); s_up.Clear(); s_typed.Clear(); s_touches.Clear(); }
+        // A fresh start (Engine.Reset): no key held.
+        internal static void Reset() { s_held.Clear(); s_down.Clear(); s_up.Clear(); s_typed.Clear(); }
 
-        // Called by the engine at the end of each frame: edges last one frame, ended touches go, the rest stand still.
+        // Called by the engine at the end of each frame: edges last one frame.
         internal static void NextFrame()
         {
             s_down.Clear();
             s_up.Clear();
             s_typed.Clear();
-            s_touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
-            for (int i = 0; i < s_touches.Count; i++)
-            {
-                Touch t = s_touches[i];
-                t.phase = TouchPhase.Stationary;
-                s_touches[i] = t;
-            }
         }
 
         public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
@@ -155,8 +146,7 @@ namespace UnityEngine
 
         public static string[] GetJoystickNames() { return (string[])s_joysticks.Clone(); }
 
-        public static Touch[] touches { get { return s_touches.ToArray(); } }
-        public static int touchCount { get { return s_touches.Count; } }
-        public static Touch GetTouch(int index) { return s_touches[index]; }
+        // A desktop player has no touch screen: the mouse stands for finger 0.
+        public static Touch[] touches { get { return new Touch[0]; } }
     }
 }

@@ -21,13 +21,7 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
 

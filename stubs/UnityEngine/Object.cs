@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
 
-        public int GetInstanceID() { return m_id; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // A component made with "new" (not AddComponent) has no object and is null too, as in Unity.

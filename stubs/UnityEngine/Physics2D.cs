@@ -6,19 +6,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-
-        public Rigidbody2D attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.m_parent)
-                {
-                    var rb = t.m_go.GetComponent<Rigidbody2D>();
-                    if (rb != null) return rb;
-                }
-                return null;
-            }
-        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -29,9 +16,6 @@ namespace UnityEngine
         public BoxCollider2D() { Physics2D.s_colliders.Add(this); }
     }
 
-    // Marks a body: colliders under the same body do not trigger each other.
-    public class Rigidbody2D : Component { }
-
     // 3D colliders: src only switches them on and off.
     public class Collider : Component
     {
@@ -41,14 +25,14 @@ namespace UnityEngine
     public class BoxCollider : Collider { }
 
     // Each frame every pair of active enabled box colliders (at least one a trigger, not on the same
-    // object or body) whose world boxes overlap gets OnTriggerEnter2D on the first frame,
+    // object) whose world boxes overlap gets OnTriggerEnter2D on the first frame,
     // OnTriggerStay2D after, and OnTriggerExit2D when they part or one is disabled or destroyed.
     internal static class Physics2D
     {
         internal static readonly List<BoxCollider2D> s_colliders = new List<BoxCollider2D>();
         static Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)> s_contacts = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
 
-        struct Box { public BoxCollider2D c; public float x0, y0, x1, y1; public Rigidbody2D rb; }
+        struct Box { public BoxCollider2D c; public float x0, y0, x1, y1; }
 
         internal static void Reset()
         {
@@ -66,7 +50,7 @@ namespace UnityEngine
                 Vector3 p = c.transform.position, s = c.transform.lossyScale;
                 float cx = p.x + c.offset.x * s.x, cy = p.y + c.offset.y * s.y;
                 float hw = System.Math.Abs(c.size.x * s.x) / 2, hh = System.Math.Abs(c.size.y * s.y) / 2;
-                boxes.Add(new Box { c = c, x0 = cx - hw, x1 = cx + hw, y0 = cy - hh, y1 = cy + hh, rb = c.attachedRigidbody });
+                boxes.Add(new Box { c = c, x0 = cx - hw, x1 = cx + hw, y0 = cy - hh, y1 = cy + hh });
             }
             boxes.Sort((a, b) => a.x0 != b.x0 ? a.x0.CompareTo(b.x0) : a.c.m_id.CompareTo(b.c.m_id));
             var now = new Dictionary<(int, int), (BoxCollider2D, BoxCollider2D)>();
@@ -75,7 +59,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < boxes.Count && boxes[j].x0 < boxes[i].x1; j++)
                 {
                     Box a = boxes[i], b = boxes[j];
-                    if (a.c.m_go == b.c.m_go || (a.rb != null && a.rb == b.rb) || !(a.c.isTrigger || b.c.isTrigger)) continue;
+                    if (a.c.m_go == b.c.m_go || !(a.c.isTrigger || b.c.isTrigger)) continue;
                     if (!(a.y0 < b.y1 && b.y0 < a.y1 && a.x0 < b.x1)) continue;
                     if (a.c.m_id > b.c.m_id) { Box t = a; a = b; b = t; }
                     var key = (a.c.m_id, b.c.m_id);
@@ -108,13 +92,11 @@ namespace UnityEngine
             }
         }
 
-        // Sends the message to the collider's object and, if the collider belongs to a body on a parent, to that object too.
+        // Sends the message to the collider's object.
         static void Notify(BoxCollider2D self, BoxCollider2D other, string message)
         {
             if (self.m_go == null || self.m_go.m_destroyed) return;
             Messages.Send(self.m_go, message, other);
-            Rigidbody2D rb = self.attachedRigidbody;
-            if (rb != null && rb.m_go != self.m_go) Messages.Send(rb.m_go, message, other);
         }
     }
 }

@@ -104,11 +104,6 @@ namespace UnityEngine
             return cur;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_children.ToArray()) c.SetParent(null, true);
-        }
-
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }
 }
