@@ -14,7 +14,6 @@ public static class MogaInput
     {
         public const int Disconnected = 0;
         public const int Connected = 1;
-        public const int Connecting = 2;
     }
 
     public static class ReleaseVersion

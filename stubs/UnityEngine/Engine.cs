@@ -225,17 +225,6 @@ namespace UnityEngine
             s_invokes.Add(new Invocation { mb = mb, name = name, due = s_time + time });
         }
 
-        internal static void CancelInvoke(MonoBehaviour mb, string name)
-        {
-            foreach (Invocation inv in s_invokes)
-                if (inv.mb == (object)mb && (name == null || inv.name == name)) inv.done = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            return s_invokes.Exists(inv => !inv.done && inv.mb == (object)mb && (name == null || inv.name == name));
-        }
-
         static void RunInvokes()
         {
             for (int i = 0; i < s_invokes.Count; i++)
