@@ -18,6 +18,7 @@ namespace Example
             string line;
             while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
                 Run(line);
+            Engine.Quit();   // the end of the script leaves the program too
             return 0;
         }
 
@@ -48,7 +49,7 @@ namespace Example
                     Wait(1);
                     break;
                 case "dump": Console.Write(Dump()); break;
-                case "quit": Engine.QuitRequested = true; break;
+                case "quit": Engine.Quit(); break;
                 default: Console.WriteLine("unknown command: " + line); break;
             }
         }

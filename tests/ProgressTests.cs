@@ -28,6 +28,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void LeavingTheProgramSavesTheProgress()
+        {
+            PlayGrass01();
+            TheGame.GetGameProgress().SetScore(1234);   // not saved while the level runs
+            Run("quit");
+            StartAgain();
+            Assert.Equal(1234, TheGame.GetGameProgress().GetScore());
+        }
+
+        [Fact]
         public void SystemLanguagePicksTheTextsThatATutorialSignShows()
         {
             string system = Environment.GetEnvironmentVariable("LANGUAGE");

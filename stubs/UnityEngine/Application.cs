@@ -49,7 +49,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
+        public static void Quit() { Debug.Log("Application.Quit"); Engine.Quit(); }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void LoadLevel(string name) { Debug.Log("Application.LoadLevel: " + name); }
     }

@@ -69,6 +69,16 @@ namespace UnityEngine
             s_behaviours.Insert(0, b);
         }
 
+        // Leaves the app as a mobile player does: OnApplicationPause(true), then OnApplicationQuit, to
+        // every live behaviour, once; the host loop then ends.
+        public static void Quit()
+        {
+            if (QuitRequested) return;
+            QuitRequested = true;
+            foreach (string message in new[] { "OnApplicationPause", "OnApplicationQuit" })
+                foreach (GameObject g in s_scene.ToArray()) Messages.Send(g, message, true);
+        }
+
         // Forgets the whole scene, the asset cache, the input and the clock (a fresh start for each test).
         public static void Reset()
         {
