@@ -48,12 +48,17 @@ namespace Example
 
             var menu = New("Menu").AddComponent<MenuManager>();
             Fill(menu, ("m_optionbuttons", 3), ("m_retrobuttons", 33), ("m_playbuttons", 4), ("m_pausebuttons", 4),
-                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1), ("m_shopbuttons", 1));
+                 ("m_quitpopupbuttons", 2), ("m_fakeclosebuttons", 1), ("m_ouyahints", 1), ("m_shopbuttons", 2),
+                 ("m_creditsbuttons", 1), ("m_controlsbuttons", 1), ("m_pausecontrolbuttons", 1));
             var shop = menu.m_shopbuttons[0].AddComponent<ShopButton>();
             shop.m_type = ShopType.LEVEL_PACK;
             shop.m_levelpackid = 1;
             Fill(shop);
             menu.m_retrolevelgrid.transform.parent = menu.m_retroscreen.transform;
+            menu.m_retrolevelgrid.maxPerLine = 1;        // one level a row, 93.5 apart as the pad's scrolling counts
+            menu.m_retrolevelgrid.cellHeight = 93.5f;
+            menu.m_retrobuttons[0].AddComponent<UILabel>();   // the retro back button, left above the levels
+            menu.m_retrobuttons[0].transform.localPosition = new Vector3(-300, 100, 0);
             foreach (var panel in new[] { menu.m_playscreen, menu.m_levelstart, menu.m_levelcomplete, menu.m_optionscreen,
                          menu.m_creditsscreen, menu.m_gameover, menu.m_worldmap, menu.m_quitpopup, menu.m_freemiumpopup })
                 panel.SetActive(false);
@@ -64,6 +69,11 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
+            // The back buttons that the pad's Fire and Escape click: the last of a list, the first on the retro screen.
+            foreach (var (back, message) in new[] { (menu.m_optionbuttons[2], "ChangeToMain"), (menu.m_playbuttons[3], "ChangeToMain"),
+                         (menu.m_shopbuttons[1], "ChangeToMain"), (menu.m_creditsbuttons[0], "ChangeToOptions"), (menu.m_controlsbuttons[0], "ChangeToOptions"),
+                         (menu.m_pausecontrolbuttons[0], "CloseControlsToPause"), (menu.m_continueToMapButton, "EndLevelComplete"), (menu.m_retrobuttons[0], "ExitRetro") })
+                Button(back, menu.gameObject, message);
             foreach (var (panels, message) in new[] { (menu.Intro, "BlendingFinished"), (menu.Outro, "OutroFinished") })
             {
                 var blend = panels.AddComponent<BlendUI_Elements>();

@@ -67,6 +67,8 @@ namespace GameTests
             Assert.Equal((0.25f, 0.25f), (PlayerPrefs.GetFloat("SFXVolume"), Managers.AudioPlayer.SFXVolume));
             Run("send Menu ChangeToCredits");
             Assert.Equal(MenuState.OPTIONS_CREDIT, Menu.CurrentState);
+            Run("key Escape");                    // the credits' back button
+            Assert.Equal(MenuState.OPTIONS, Menu.CurrentState);
             StartAgain();
             Assert.Equal(0.8f, Managers.AudioPlayer.MusicVolume, 3);
             Assert.Equal(0.25f, Managers.AudioPlayer.SFXVolume);
