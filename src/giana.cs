@@ -579,7 +579,7 @@ public class Giana : Hero
                     SetMoveState(CharacterMoveState.MOVE_TURN);
                     StartAnimation("bubble_fly_left");
                 }
-                if (GetCurrentAnimationName() != "bubble_fly_left")
+                if (GetCurrentAnimationName() != GetComponent<GlobalAnimSet>().GetAnimName("bubble_fly_left"))
                 {
                     StartAnimation("bubble_fly_left");
                 }
@@ -631,7 +631,7 @@ public class Giana : Hero
                     SetMoveState(CharacterMoveState.MOVE_TURN);
                     StartAnimation("bubble_fly_right");
                 }
-                if (GetCurrentAnimationName() != "bubble_fly_right")
+                if (GetCurrentAnimationName() != GetComponent<GlobalAnimSet>().GetAnimName("bubble_fly_right"))
                 {
                     StartAnimation("bubble_fly_right");
                 }
