@@ -23,6 +23,16 @@ public class ProfileScreen : UIScreen
         m_currentDialog.Init(this);
     }
 
+    /// <summary>
+    /// Hidden at once: the page opened again after a reset is built in the frame this one waits
+    /// for its end-of-frame destroy, and GameObject.Find passes over inactive objects.
+    /// </summary>
+    public override void Release()
+    {
+        gameObject.SetActive(false);
+        base.Release();
+    }
+
     public void Back()
     {
         UserInterface.GetGui().SetScreen(UserInterface.eScreens.SCREEN_MAINMENU);

@@ -40,6 +40,7 @@ namespace GameTests
             Tap(470, 510);      // delete: the profile is reset and saved, the screen opens again
             Assert.Equal(0, PlayerPrefs.GetInt("Score", -1));
             Assert.Equal(SCREEN_PROFILE, Gui.GetCurrentScreenId());
+            Assert.Equal("0", GameObject.Find("ProfileDialog_score").GetComponentInChildren<GlFontString>().m_text);
 
             TheGame.SetState(Game.GameState.GAME_STATE_LOADING_SEQUENCE);
             Wait(5);
