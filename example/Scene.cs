@@ -69,11 +69,13 @@ namespace Example
             Button(menu.m_pausebuttons[0], menu.gameObject, "ChangeToPause");
             Button(menu.m_quitpopupbuttons[0], menu.gameObject, "QuitGame");
             Button(menu.m_quitpopupbuttons[1], menu.gameObject, "CloseQuitPopup");
-            // The back buttons that the pad's Fire and Escape click: the last of a list, the first on the retro screen.
-            foreach (var (back, message) in new[] { (menu.m_optionbuttons[2], "ChangeToMain"), (menu.m_playbuttons[3], "ChangeToMain"),
+            // The buttons that the pad's Fire clicks, and the back buttons that Escape clicks too: the last of a list, the first on the retro screen.
+            foreach (var (button, message) in new[] { (menu.m_playbutton, "GoToPlay"), (menu.m_shopbutton, "ChangeToShop"), (menu.m_optionbutton, "ChangeToOptions"),
+                         (menu.m_exitbutton, "ChangeToQuitPopup"), (menu.m_playbuttons[0], "ChangeToNormal"), (menu.m_playbuttons[1], "ChangeToRetro"),
+                         (menu.m_playbuttons[2], "ChangeToNewworld"), (menu.m_optionbuttons[2], "ChangeToMain"), (menu.m_playbuttons[3], "ChangeToMain"),
                          (menu.m_shopbuttons[1], "ChangeToMain"), (menu.m_creditsbuttons[0], "ChangeToOptions"), (menu.m_controlsbuttons[0], "ChangeToOptions"),
                          (menu.m_pausecontrolbuttons[0], "CloseControlsToPause"), (menu.m_continueToMapButton, "EndLevelComplete"), (menu.m_retrobuttons[0], "ExitRetro") })
-                Button(back, menu.gameObject, message);
+                Button(button, menu.gameObject, message);
             foreach (var (panels, message) in new[] { (menu.Intro, "BlendingFinished"), (menu.Outro, "OutroFinished") })
             {
                 var blend = panels.AddComponent<BlendUI_Elements>();
