@@ -161,6 +161,13 @@ namespace GameTests
             Run("key Return", "wait 100");
             Assert.Equal(Game.GameState.GAME_STATE_MAINMENU, State);
             Assert.Equal(MenuState.RETRO, Menu.CurrentState);
+
+            Menu.m_retrobuttons[32].SendMessage("OnClick");
+            Wait(400);
+            Assert.Equal("classicmode32", TheGame.GetCurrentLevelName());
+            Level.m_giana.SetPosition(PositionOf("exit"));   // its exit leads to the classic boss
+            Wait(70);
+            Assert.Equal("classicmode_boss", TheGame.GetCurrentLevelName());
         }
 
         [Fact]
