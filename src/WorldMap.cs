@@ -1334,7 +1334,7 @@ public class WorldMap : MonoBehaviour, DPadListener
         }
 
         GameProgress.LastPlayedId = s_Path[0] + "-" + s_Path[1];
-        if (m_levels.ContainsKey(s_LevelID)) ActualLevelName = m_levels[s_LevelID].name;
+        if (m_levels.ContainsKey(ActualLevelId)) ActualLevelName = m_levels[ActualLevelId].name;
         string pos = s_Path[0];
         string level = s_Path[1];
         string posTexture = s_Path[0];

@@ -117,6 +117,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheWarpBlockIn4_3LeadsToTheSecretLevel10_1OnTheMap()
+        {
+            PlayerPrefs.SetString("LevelProgress", "1-1,2,4-3,1,");
+            PlayerPrefs.SetString("gs_lastplayed", "4-3");
+            StartAgain();
+            StartFirstLevel();   // the map's marker is on 4-3 (grass02, its warp block at 2240-2336)
+            Assert.Equal("4-3", TheGame.GetCurrentLevelId());
+            Level.m_giana.SetPosition(new Vector2(2288, 672));
+            Jump();
+            Wait(300);
+            Assert.Equal(Game.GameState.GAME_STATE_MAP, TheGame.GetState());
+            Assert.Equal(("10-1", "intro_day"), (WorldMap.ActualLevelId, WorldMap.ActualLevelName));
+        }
+
+        [Fact]
         public void RunningOutOfTimeRestartsTheLevel()
         {
             StartFirstLevel();
