@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static UserInterface.eScreens;
@@ -7,6 +8,8 @@ namespace GameTests
     public class ScreenTests : GameTest
     {
         static UserInterface Gui => UserInterface.GetGui();
+        static string Shown => string.Join(" ", Object.FindObjectsOfType(typeof(GlFontString)).Cast<GlFontString>()
+            .Where(s => s.gameObject.activeInHierarchy).Select(s => s.m_text));
 
         static void Open(UserInterface.eScreens screen, string dialog)
         {
@@ -26,9 +29,10 @@ namespace GameTests
         [Fact]
         public void OldScreensOpenWithTheirDialogsAndTheirButtonsWork()
         {
-            foreach (var (screen, dialog) in new[] { (SCREEN_HELP, "HelpDialog"), (SCREEN_CREDITS, "CreditsDialog"), (SCREEN_INAPP, "InappDialog") })
+            foreach (var (screen, dialog, text) in new[] { (SCREEN_HELP, "HelpDialog", "Walk with left"), (SCREEN_CREDITS, "CreditsDialog", "This port runs"), (SCREEN_INAPP, "InappDialog", "") })
             {
                 Open(screen, dialog);
+                Assert.StartsWith(text, Shown);   // the language file's text, not the raw id
                 Tap(50, 690);   // back
                 Assert.Equal(SCREEN_MAINMENU, Gui.GetCurrentScreenId());
             }
