@@ -59,6 +59,12 @@ namespace Example
             menu.m_retrolevelgrid.cellHeight = 93.5f;
             menu.m_retrobuttons[0].AddComponent<UILabel>();   // the retro back button, left above the levels
             menu.m_retrobuttons[0].transform.localPosition = new Vector3(-300, 100, 0);
+            // Each list that the pad walks stands one button below the other, the main menu's as its code places play and shop.
+            foreach (var list in new[] { menu.m_playbuttons, menu.m_shopbuttons, menu.m_pausebuttons, menu.m_quitpopupbuttons, new[] { menu.m_optionbuttons[0],
+                         menu.m_Music_VolumeOptionButton, menu.m_SFX_VolumeOptionButton, menu.m_optionbuttons[1], menu.m_optionbuttons[2] } })
+                for (int i = 0; i < list.Length; i++) list[i].transform.localPosition = new Vector3(0, -100 * i, 0);
+            menu.m_optionbutton.transform.localPosition = new Vector3(309, -200, 0);
+            menu.m_exitbutton.transform.localPosition = new Vector3(309, -700, 0);
             foreach (var panel in new[] { menu.m_playscreen, menu.m_levelstart, menu.m_levelcomplete, menu.m_optionscreen,
                          menu.m_creditsscreen, menu.m_gameover, menu.m_worldmap, menu.m_quitpopup, menu.m_freemiumpopup })
                 panel.SetActive(false);
