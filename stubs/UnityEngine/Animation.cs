@@ -30,7 +30,6 @@ namespace UnityEngine
     // Each clip is a state of that name; before any Play the controller's first clip is the default state.
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
         string m_state;
         float m_start;
 
@@ -51,7 +50,8 @@ namespace UnityEngine
             }
         }
 
-        public void SetBool(string name, bool value) { m_bools[name] = value; }
+        // No state machine runs here, so nothing reads a parameter.
+        public void SetBool(string name, bool value) { }
 
         public void Play(string stateName) { m_state = stateName; m_start = Time.time; }
 

@@ -74,10 +74,8 @@ namespace UnityEngine
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        internal static Texture2D texture;
-        internal static Vector2 hotspot;
-
-        public static void SetCursor(Texture2D tex, Vector2 hot, CursorMode mode) { texture = tex; hotspot = hot; }
+        // Nothing is drawn, so the cursor's image is not kept.
+        public static void SetCursor(Texture2D tex, Vector2 hot, CursorMode mode) { }
     }
 
     public class GUIStyle
