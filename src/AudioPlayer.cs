@@ -312,15 +312,11 @@ public class AudioPlayer : MonoBehaviour
             }
         }
         MusicVolume = volume;
-
-            PlayerPrefs.SetFloat("MusicVolume", volume);
     }
 
     public void SetSFXVolume(float volume)
     {
         SFXVolume = volume;
-
-            PlayerPrefs.SetFloat("SFXVolume", volume);
     }
 
     public float GetMusicVolume()

@@ -69,6 +69,7 @@ namespace GameTests
             Assert.Equal(MenuState.OPTIONS_CREDIT, Menu.CurrentState);
             Run("key Escape");                    // the credits' back button
             Assert.Equal(MenuState.OPTIONS, Menu.CurrentState);
+            Run("quit");                          // leaving pauses, which mutes
             StartAgain();
             Assert.Equal(0.8f, Managers.AudioPlayer.MusicVolume, 3);
             Assert.Equal(0.25f, Managers.AudioPlayer.SFXVolume);
