@@ -1,6 +1,6 @@
 /*
  * Passes an NGUI click on. If this object has no UISprite and is active, the object of a UISprite
- * in its children gets OnClick; otherwise OnClick is sent to this same object.
+ * in its children gets OnClick; an object with its own UISprite already has it.
  */
 using UnityEngine;
 
@@ -15,10 +15,6 @@ public class AndroidWobbleSender : MonoBehaviour
 			{
 				gameObject.GetComponentInChildren<UISprite>().gameObject.SendMessage("OnClick",SendMessageOptions.DontRequireReceiver);
 			}
-		}
-		else
-		{
-			gameObject.SendMessage("OnClick",SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
