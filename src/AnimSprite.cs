@@ -37,11 +37,13 @@ public class AnimSprite : MonoBehaviour
     void OnDestroy() 
 	{ 
 	    if (m_newMaterial != null) { Destroy(m_newMaterial); }
+	    foreach (Material partMaterial in m_partMaterials) { Destroy(partMaterial); }
     }
 	//---------------------------------
 	public TextAsset m_xmlDefinition;
 	public Material m_Material;
 	private Material m_newMaterial;
+	private List<Material> m_partMaterials = new List<Material>();
 	public Shader m_Shader;
 	
 	[HideInInspector]
@@ -130,6 +132,7 @@ public class AnimSprite : MonoBehaviour
 		AnimSpriteManager.LoadedSprite oLoadedSprite = new AnimSpriteManager.LoadedSprite();
         if ( m_xmlDefinition == null ) {
             Debug.Log( " Xml missing " + gameObject.name );
+            return;
         }   
         
         
@@ -196,6 +199,8 @@ public class AnimSprite : MonoBehaviour
 			oMaterial.mainTexture = Resources.Load( textureName, typeof( Texture ) ) as Texture;
 	        if ( oMaterial.mainTexture == null ) {
 	            Debug.Log( "Could not load Texture:  " + textureName );
+	            m_nSpriteCount = 0;
+	            Destroy(oMaterial);
 	            return;
 	        }
 			
@@ -509,7 +514,9 @@ public class AnimSprite : MonoBehaviour
         {
             // Renderer.material gives each part its own material instance, so tinting one object
             // does not change the others.
-            this.m_oSprite[i].gameObject.GetComponent<Renderer>().material.color = newColor;
+            Material partMaterial = this.m_oSprite[i].gameObject.GetComponent<Renderer>().material;
+            partMaterial.color = newColor;
+            if (!m_partMaterials.Contains(partMaterial)) { m_partMaterials.Add(partMaterial); }
         }
     }
 }
