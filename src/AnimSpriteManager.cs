@@ -154,6 +154,7 @@ public class AnimSpriteManager : MonoBehaviour
             oTexture = Resources.Load( oLoadedSprite.m_textureName, typeof( Texture ) ) as Texture;
             if ( oTexture == null ) {
                 Debug.Log( "Could not load Texture:  " + oLoadedSprite.m_textureName );
+                Destroy( oMaterial );
                 return;
             }
         }
@@ -437,7 +438,13 @@ public class AnimSpriteManager : MonoBehaviour
             oLoadedSprite.m_aSpritesPerAnim[anim2DCounter] = maxParts;
             anim2DCounter++;
         }
-        // Storing by name replaces any earlier entry, whose template sprites are not destroyed.
+        // Storing by name replaces any earlier entry, whose template sprites are destroyed first.
+        LoadedSprite oOldSprite;
+        if( m_oSpriteDictionary.TryGetValue( xmlDefinition.name, out oOldSprite ) ) {
+            for( int i = 0; i < oOldSprite.m_oSprite.Length; i++ ) {
+                Destroy( oOldSprite.m_oSprite[i].gameObject );
+            }
+        }
         m_oSpriteDictionary[xmlDefinition.name] = oLoadedSprite;
     }    
     
