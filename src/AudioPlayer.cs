@@ -58,7 +58,7 @@ public class AudioPlayer : MonoBehaviour
                 info.m_volume = 0.6f;
                 if (volume != null)
                 {
-                    info.m_volume = Convert.ToSingle(volume);
+                    info.m_volume = Convert.ToSingle(volume, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (!m_audioclips.ContainsKey(name))
                 {
@@ -152,14 +152,18 @@ public class AudioPlayer : MonoBehaviour
 
         if (loop)
         {
-            // Only one loop per name is kept; the previous source is stopped but its GameObject is
-            // left alive.
+            // Only one loop per name is kept; the previous source is stopped and its GameObject is
+            // destroyed.
             if (m_audioLoopMap.ContainsKey(name))
             {
                 AudioSource source = m_audioLoopMap[name];
                 if (source != null)
                 {
                     source.Stop();
+                    if (source != a)
+                    {
+                        Destroy(source.gameObject);
+                    }
                 }
             }
             m_audioLoopMap[name] = a;
@@ -252,6 +256,10 @@ public class AudioPlayer : MonoBehaviour
         // A non-looping track is not recorded, so StopTrack cannot stop it.
         if (loop)
         {
+            if (m_currentTrack != source)
+            {
+                StopTrack();
+            }
             m_currentTrack = source;
             m_currentTrackName = name;
         }
@@ -357,7 +365,7 @@ public class AudioPlayer : MonoBehaviour
     public void DisableSounds()
     {
         m_enabled = false;
-        // Muting also sets the listener volume to 0, and EnableSounds never sets it back to 1.
+        // Muting also sets the listener volume to 0, and EnableSounds sets it back to 1.
         AudioListener.pause = true;
         AudioListener.volume = 0;
     }
@@ -366,6 +374,7 @@ public class AudioPlayer : MonoBehaviour
     {
         m_enabled = true;
         AudioListener.pause = false;
+        AudioListener.volume = 1.0f;
         SetMusicVolume(Music_VolumeDragButton.scrollValue);
         SetSFXVolume(SFX_VolumeDragButton.scrollValue);
     }
@@ -389,6 +398,7 @@ public class AudioPlayer : MonoBehaviour
                 DestroyImmediate(source.gameObject);
             }
         }
+        m_currentTrackName = "";
     }
 
     public struct AudioInfo
