@@ -42,6 +42,7 @@ public class BlendUI_Elements : MonoBehaviour
 		if(Input.anyKeyDown)
 		{
 			BlendingFinished();	
+			return;
 		}
 		
 		HoldTimer+=Time.deltaTime;
