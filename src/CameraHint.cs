@@ -81,6 +81,11 @@ public class CameraHint
 				if (GetArea().m_vMin.y <= focusPosition.y)
 				{
 					constraint.m_vMin.y = GetArea().m_vMax.y;
+
+					if (m_type == CameraHintType.SOFT)
+					{
+						constraint.m_vMin.y = Mathf.Min(constraint.m_vMin.y, (int)(lastFocusPosition.y + focusMaxSpeed));
+					}
 					Debug.Log("constraint miny " + constraint.m_vMin.y);
 				}
 				break;
