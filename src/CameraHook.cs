@@ -47,7 +47,7 @@ public class CameraHook :  MonoBehaviour {
 		}
 		else
 		{
-			m_focusPosition = m_hero.m_position - new Vector2( 0, 40 );
+			m_focusPosition = m_position;
 			m_currentLookAhead = 0;
 			ApplyFocusPosition();
 		}
