@@ -857,8 +857,8 @@ public class Character : LevelObject
 				}
 				
 				
-				endX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int) Mathf.Floor(m_position.x + slideDiff + m_collisionBox.x - 1)));
-				startX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int) Mathf.Ceil(m_position.x + slideDiff + m_collisionBox.x + m_collisionBox.width + 1)));
+				endX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int) Mathf.Floor(m_position.x + m_collisionBox.x - 1)));
+				startX = Mathf.Min(m_collisionLayerWidth - 1, Mathf.Max(0, (int) Mathf.Ceil(m_position.x + m_collisionBox.x + m_collisionBox.width + 1)));
 				
 				tStart = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int) Mathf.Ceil(m_position.y - m_collisionBox.height)));
 				tEnd = Mathf.Min(m_collisionLayerHeight - 1, Mathf.Max(0, (int) Mathf.Ceil(m_position.y - m_collisionBox.height - 1 + (pMoveVelocity * Time.smoothDeltaTime))));
@@ -992,6 +992,8 @@ public class Character : LevelObject
             return -1; 
 		}
 
+        RightBorder = (int)(m_position.x + m_collisionBox.x + m_collisionBox.width);
+        LeftBorder = (int)(m_position.x + m_collisionBox.x);
         SlopeMove(HorizontalVelo);
 		
 		
