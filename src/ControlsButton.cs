@@ -64,10 +64,13 @@ public class ControlsButton : MonoBehaviour
 			KeyPicker.KeyFoundEvent += OnKeyPicked;
 			KeyPicker.AxisFoundEvent += OnAxisPicked;
 			
-			if (ControlsLayout.GetControlType(m_button) == ControlType.KEY ||
-			    ControlsLayout.GetControlType(m_button) == ControlType.NONE)
+			if (ControlsLayout.GetControlType(m_button) == ControlType.KEY)
 			{
 				ControlsLayout.Keypicker.StartSearch(ControlsLayout.GetKey(m_button));
+			}
+			else if (ControlsLayout.GetControlType(m_button) == ControlType.NONE)
+			{
+				ControlsLayout.Keypicker.StartSearch(KeyCode.None);
 			}
 			else if(ControlsLayout.GetControlType(m_button) == ControlType.AXIS)
 			{
