@@ -43,6 +43,11 @@ public class DeathStar : FlyingEnemy
 				}
 			}
 		}
+		else if (m_sound != null && m_sound.isPlaying)
+		{
+			m_sound.Stop();
+			Destroy(m_sound.gameObject);
+		}
 
 		base.UpdateTimed(delta);
 		if ((m_state & CharacterState.STATE_INACTIVE) != CharacterState.STATE_INACTIVE && m_moveState == CharacterMoveState.MOVE_TURN &&
