@@ -482,7 +482,7 @@ public class Dragon : Enemy
 		}
 		// Breathing fire takes priority over the walk-duration check. A shot can therefore delay
 		// lift-off by one shot animation.
-		if (this.m_walkFireBreathTimer < 0 && this.m_Giana.IsAlive() && this.IsGianaInFrontOfDragon())
+		if (this.m_params.walkFireBreath && this.m_walkFireBreathTimer < 0 && this.m_Giana.IsAlive() && this.IsGianaInFrontOfDragon())
 		{
 			this.SetDragonState(Dragon.DragonState.DS_WALK_SHOOT);
 		}
