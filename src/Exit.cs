@@ -25,6 +25,7 @@ public class Exit : LevelObject
 	static int s_state = FADE_TO_WHITE;
 	static bool s_teleporting = false;
 	static long s_fadeTime = 0;
+	static int s_lastTeleportFrame = -1;
 	
 	private string m_bossMap;
 	
@@ -92,8 +93,9 @@ public class Exit : LevelObject
 	protected override void UpdateTimed (int delta)
 	{
 		base.UpdateTimed (delta);
-		if(s_teleporting)
+		if(s_teleporting && s_lastTeleportFrame != Time.frameCount)
 		{
+			s_lastTeleportFrame = Time.frameCount;
 			UpdateTeleporting(delta);
 		}
 		

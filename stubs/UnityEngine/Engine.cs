@@ -12,6 +12,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return 1f / 60f; } }
         public static float time { get { return (float)Engine.s_time; } }
         public static float timeSinceLevelLoad { get { return (float)Engine.s_time; } }
+        public static int frameCount { get { return Engine.s_frame; } }
     }
 
     // The frame loop. Each Step: Start (for components enabled since the last frame, in the order they
