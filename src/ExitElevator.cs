@@ -62,7 +62,7 @@ public class ExitElevator : LevelObject {
 			m_passenger.SetOnElevator(true);
 			m_elevatorState = ElevatorState.ES_PASSENGER;
 		}
-		else
+		else if(m_passenger != null)
 		{
 			m_passenger.m_state = Character.CharacterState.STATE_GROUND;
 			m_passenger.SetPosition(new Vector2(m_passenger.GetPosition().x, GetPosition().y));
