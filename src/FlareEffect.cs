@@ -26,7 +26,7 @@ public class FlareEffect : LevelObject
 		float scaled_h = h*pixelscale;
 		
 		Sprite atlassprite = Sprite.Create("FlareSprite", new Vector3(0,0,0));
-		atlassprite.Setup(scaled_w, scaled_h, new Vector2(0, h), new Vector2(0, 0), m_flareMaterial);
+		atlassprite.Setup(scaled_w, scaled_h, new Vector2(0, h), new Vector2(w, h), m_flareMaterial);
 		
 		atlassprite.SetAnchor(SpriteRoot.ANCHOR_METHOD.MIDDLE_CENTER);
 		atlassprite.autoResize = true;
