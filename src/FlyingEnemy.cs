@@ -147,8 +147,8 @@ public class FlyingEnemy : Enemy
 						else
 						{
 							m_position.y += increment;
-							// The downward check adds the collision box width, not its height.
-							if(m_position.y + m_collisionBox.y + m_collisionBox.width > m_collisionLayerHeight)
+							// The downward check adds the collision box height.
+							if(m_position.y + m_collisionBox.y + m_collisionBox.height > m_collisionLayerHeight)
 							{
 								ChangeVerticalDirection();
 								break;
