@@ -1621,9 +1621,9 @@ public class GianaLevel : TiledLevel, DPadListener
 
 	public void UpdateGridTile(Vector2 offset, Vector2 size, Vector2 gridPos)
 	{
-		for (int y = 0; y < size.x; y++)
+		for (int y = 0; y < size.y; y++)
 		{
-			for (int x = 0; x < size.y; x++)
+			for (int x = 0; x < size.x; x++)
 			{
 				int xpos = (int)(gridPos.x + x);
 				int ypos = (int)(gridPos.y + y);
@@ -1767,6 +1767,7 @@ public class GianaLevel : TiledLevel, DPadListener
 
 	public void RemoveGameObject(LevelObject obj)
 	{
+        m_gameObjects.Remove(obj);
         GameObject.Destroy(obj.gameObject);
 	}
 
