@@ -128,7 +128,7 @@ public class HorizonManager : MonoBehaviour
 			{
 				float f = ms.ReadSingle();
 				float f2 = f / 2.0f;
-				int i3 = (int) f2;
+				int i3 = (int) Mathf.Floor(f2);
 				float f3 = f2 - (float)i3;
 				// Snaps each coordinate to the nearest even value. Example: 5.2 becomes 2.6,
 				// rounds to 3, and ends as 6.
