@@ -387,7 +387,7 @@ public class LevelObject : MonoBehaviour, AnimationListener {
 			}
 		}
 		else {
-			GetComponent<AnimSprite>().Hide(!visible);
+			GetComponents<AnimSprite>()[m_animSpriteIndex].Hide(!visible);
 		}
 	}
 
