@@ -147,6 +147,7 @@ public class LevelSummaryDialog : UIDialog
                 if (m_summaryState != SummaryState.SUMMARY_FINISHED)
                 {
                     CountRemainingTime();
+                    m_summaryState = SummaryState.SUMMARY_FINISHED;
                 }
                 m_parentScreen.GoToUpgrade();
                 break;
