@@ -24,8 +24,8 @@ public class LoadingScreen : MonoBehaviour
 		AnimationComplete = false;
 		
 		ms_instance.gameObject.SetActive(true);
-		// Each Show starts a new timer, so two quick calls run two timers and the first can hide
-		// early.
+		// Each Show stops any earlier timer and starts a new one.
+		ms_instance.StopAllCoroutines();
 		ms_instance.StartCoroutine(ms_instance.StartTimer());
 	}
 	

@@ -54,5 +54,18 @@ namespace GameTests
             Assert.Equal(Game.GameState.GAME_STATE_MAINMENU, TheGame.GetState());
             Assert.Equal(SCREEN_MAINMENU, Gui.GetCurrentScreenId());
         }
+
+        [Fact]
+        public void ALoadingScreenShownAgainKeepsItsOwnTimer()
+        {
+            LoadingScreen.Show();
+            Wait(90);
+            LoadingScreen.Show();
+            Wait(40);                              // past the first showing's 2 s
+            Assert.True(MenuManager.LoadingScreenShown);
+            Assert.False(LoadingScreen.AnimationComplete);
+            Wait(30);
+            Assert.True(LoadingScreen.AnimationComplete);
+        }
     }
 }

@@ -21,6 +21,8 @@ namespace UnityEngine
             return co;
         }
 
+        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
+
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
     }
 
