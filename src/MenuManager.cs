@@ -188,7 +188,7 @@ public class MenuManager : UnityEngine.MonoBehaviour, DPadListener {
 
         // Fills m_retrobuttons, which the retro screen's navigation relies on.
         FillRetroLevels();
-        m_retrocolour = new UnityEngine.Color(255, 160, 0);
+        m_retrocolour = new UnityEngine.Color(1.0f, 160.0f / 255.0f, 0.0f);
     }
 
     /// <summary>
@@ -199,6 +199,7 @@ public class MenuManager : UnityEngine.MonoBehaviour, DPadListener {
         m_whitefont.replacement = null;
         m_retrofont.replacement = null;
         m_outlinefont.replacement = null;
+        m_whiteingamefont.replacement = null;
         m_ingame.replacement = null;
         m_menuone.replacement = null;
         m_menutwo.replacement = null;
@@ -722,12 +723,12 @@ public class MenuManager : UnityEngine.MonoBehaviour, DPadListener {
     }
 
     /// <summary>
-    /// Uses the same focus list as the first screen.
+    /// Uses the second screen's own focus list.
     /// </summary>
     public void ChangeToQuattsSecond() {
         CurrentState = MenuState.QUATTS;
         if (MogaInput.GetControllerState() == 1 || UnityEngine.Input.GetJoystickNames().Length > 0) {
-            m_currentbuttons = m_quattsbuttons;
+            m_currentbuttons = m_quattssecondbuttons;
             m_currentbutton = 0;
             ChangeActiveButton();
         }
@@ -873,7 +874,11 @@ public class MenuManager : UnityEngine.MonoBehaviour, DPadListener {
         m_hud.SetActive(true);
         CurrentState = MenuState.GAME_PAUSE;
         if (MogaInput.GetControllerState() == 1 || UnityEngine.Input.GetJoystickNames().Length > 0) {
-            m_currentbuttons = m_pausebuttons;
+            if (Game.GetGame().GetCurrentLevel().IsClassicModeLevel()) {
+                m_currentbuttons = new UnityEngine.GameObject[] {m_pausebuttons[0], m_pausebuttons[1], m_pausebuttons[3]};
+            } else {
+                m_currentbuttons = m_pausebuttons;
+            }
             m_currentbutton = 0;
             ChangeActiveButton();
         }
