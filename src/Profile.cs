@@ -605,8 +605,11 @@ public class Profile
         {
             // A missing file throws here and is only logged; the profile then keeps what Read
             // already loaded.
-            StreamReader sr = new StreamReader(pathShort, true);
-            string fileContent = sr.ReadToEnd();
+            string fileContent;
+            using (StreamReader sr = new StreamReader(pathShort, true))
+            {
+                fileContent = sr.ReadToEnd();
+            }
 
 			// Fields 3 to 6 of the space-separated section hold lives, punk flag, blue diamonds
 			// and score; any shorter section throws and stops the migration.
