@@ -46,11 +46,13 @@ public class SimpleLookupTable {
         AddPair(0.0f, 0.0f);
         AddPair(1.0f, 0.0f);
 
-        Dictionary<float, float>.Enumerator e = m_pairs.GetEnumerator();
+        List<KeyValuePair<float, float>> sortedPairs = new List<KeyValuePair<float, float>>(m_pairs);
+        sortedPairs.Sort((a, b) => a.Key.CompareTo(b.Key));
+        List<KeyValuePair<float, float>>.Enumerator e = sortedPairs.GetEnumerator();
 
         e.MoveNext();
         KeyValuePair<float, float> pair = e.Current;
-        // Pairs are taken in enumeration order, and the slots strictly between consecutive keys
+        // Pairs are taken in ascending key order, and the slots strictly between consecutive keys
         // are interpolated. Between (0.25, 10) and (0.5, 20), slot 384 gets 10 + 40 × (0.375 −
         // 0.25) = 15.
         int prevKey = -1;
