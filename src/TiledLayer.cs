@@ -240,7 +240,7 @@ public class TiledLayer : MonoBehaviour {
             mTileFlags[index] = flip;
 
             // there is a tile to display (it is not empty)
-            if (gid > 1 && tile != -1)
+            if (gid > 0 && tile != -1)
             {
                 mTiles[index] = gid - firstGidId;	// tile number
                 int tileY = (gid - firstGidId) / m_tilesx;
