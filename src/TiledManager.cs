@@ -170,6 +170,10 @@ public class TiledTileset
 	private string GetXmlProperty(XMLNode node, string name)
 	{
 		XMLNodeList propertyNodeList = node.GetNodeList("properties>0>property");
+		if(propertyNodeList == null)
+		{
+			return null;
+		}
 		foreach(XMLNode propertyNode in propertyNodeList)
 		{
 			string propertyName = propertyNode.GetValue("@name");
