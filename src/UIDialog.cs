@@ -63,6 +63,10 @@ public class UIDialog : MonoBehaviour
 
     public void ClearDisplayList()
     {
+        if(m_oDisplayList != null)
+        {
+            m_oDisplayList.SetActive(false);
+        }
         Destroy(m_oDisplayList);
     }
 
@@ -163,7 +167,7 @@ public class UIDialog : MonoBehaviour
 
                 GlFont collumFont = GlFont.Create("ColumnFont");      
                 collumFont.Init(font);
-                collumFont.transform.parent = transform;
+                collumFont.transform.parent = m_oDisplayList.transform;
 
                 UIScrollableColumn dObj = UIScrollableColumn.Create(id, collumFont, x , y, 0.0f, width, height);
                 dObj.transform.parent = m_oDisplayList.transform;
@@ -199,7 +203,7 @@ public class UIDialog : MonoBehaviour
 
                 GlFont labelFont = GlFont.Create("LabelFont");
                 labelFont.Init(font);
-                labelFont.transform.parent = transform;
+                labelFont.transform.parent = m_oDisplayList.transform;
                 
                 OLD_UILabel label = OLD_UILabel.Create(id);
                 label.Init(this, labelFont, x, y, text, maxWidth);
