@@ -189,7 +189,7 @@ public class UIDisplayObject : MonoBehaviour {
 	public void SetAlpha(float fAlpha)
 	{
 		// RGB is always reset to 0.5, so this call also replaces any earlier tint.
-		m_oSprite.gameObject.GetComponent<Renderer>().material.color = new Color(0.5F, 0.5F, 0.5F, fAlpha);
+		m_oSprite.gameObject.GetComponent<Renderer>().sharedMaterial.color = new Color(0.5F, 0.5F, 0.5F, fAlpha);
 	}
 	
 	public void SetAngle(float fAngle)
