@@ -129,10 +129,14 @@ public class UIScrollableColumn : MonoBehaviour
     }
 
     /// <summary>
-    /// The item objects stay as children, and m_dy and the active index are left as they are.
+    /// The item objects are destroyed, and m_dy and the active index are left as they are.
     /// </summary>
     public void Clear()
     {
+        foreach(GlFontString item in m_items)
+        {
+            Destroy(item.gameObject);
+        }
         m_items.Clear();
         m_scrollEnabled = false;
     }
@@ -153,11 +157,11 @@ public class UIScrollableColumn : MonoBehaviour
         if(m_dy > 0)
         {
             m_dy = 0;
-        }else if(m_dy < -(m_totalHeight + (m_nHeight / 2)))
+        }else if(m_dy < -(m_totalHeight - (m_nHeight / 2)))
         {
-            // The lower bound lets the list move past its total height by half a window. For total
-            // 62 and height 100, m_dy is clamped to -112.
-            m_dy = -(m_totalHeight + (m_nHeight / 2));
+            // The lower bound keeps half a window filled by the list. For total
+            // 62 and height 100, m_dy is clamped to -12.
+            m_dy = -(m_totalHeight - (m_nHeight / 2));
         }
     }
 
