@@ -65,6 +65,10 @@ public class UITextDisplay : MonoBehaviour
 	
 	public void DoLayout(string text)
 	{
+		foreach (GlFontString old in m_strings)
+		{
+			Destroy(old.gameObject);
+		}
 		m_strings.Clear();
 		
 		TextLayouter layouter = m_layouter;
