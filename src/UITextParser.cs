@@ -154,14 +154,14 @@ public class TextCommandsParser
     {
       TextCommand tmp = new TextCommand();
       
-      tmp.Init( TextCommandType.COMMAND_DRAW_TEXT, string.Empty );
+      tmp.Init( TextCommandType.COMMAND_DRAW_TEXT, "[" );
       m_commands.Add( tmp );
     }
     else if ( command == RBRACE )
     {
       TextCommand tmp = new TextCommand();
       
-      tmp.Init( TextCommandType.COMMAND_DRAW_TEXT, string.Empty );
+      tmp.Init( TextCommandType.COMMAND_DRAW_TEXT, "]" );
       m_commands.Add( tmp );
     }
     else 
