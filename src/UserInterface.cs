@@ -138,8 +138,8 @@ public class UserInterface : MonoBehaviour
     private int m_fadeTimer;
     private uint m_fadeDuration;
     /// <summary>
-    /// Fade progress, capped at 0.01 by UpdateFade; a fade ends on the first UpdateFade call that
-    /// finds it at or above 0.01.
+    /// Fade progress, capped at 1 by UpdateFade; a fade ends on the first UpdateFade call that
+    /// finds it at or above 1.
     /// </summary>
     private float m_fadeDiff;
     private float m_fadeAlpha;
@@ -504,13 +504,13 @@ public class UserInterface : MonoBehaviour
     }
 
     /// <summary>
-    /// Trace: after SetFadeState the first step sets the timer to 16, giving 16 / 500 = 0.032,
-    /// which is capped to 0.01; the next call finds 0.01 and ends the fade. So a fade lasts two
-    /// calls.
+    /// Trace: after SetFadeState each step adds 16 to the timer, giving 16 / 500 = 0.032 per step;
+    /// the 32nd step reaches 1.024, which is capped to 1, and the next call finds 1 and ends the
+    /// fade. So a fade lasts 33 calls.
     /// </summary>
     public void UpdateFade(int delta)
     {
-        if (m_fadeDiff >= 0.01f)
+        if (m_fadeDiff >= 1.0f)
         {
             if (m_fadeState == eFadeState.FADE_IN)
             {
@@ -549,24 +549,24 @@ public class UserInterface : MonoBehaviour
 
         m_fadeDiff = (float)m_fadeTimer / (float)m_fadeDuration;
 
-        // Keeps the computed value below 0.01 and caps it at 0.01 otherwise, so progress never
-        // exceeds 0.01.
-        if (m_fadeDiff < 0.01f)
+        // Keeps the computed value below 1 and caps it at 1 otherwise, so progress never
+        // exceeds 1.
+        if (m_fadeDiff < 1.0f)
         {
             m_fadeDiff = (float)m_fadeTimer / (float)m_fadeDuration;
         }
         else
         {
-            m_fadeDiff = 0.01f;
+            m_fadeDiff = 1.0f;
         }
 
         switch (m_fadeState)
         {
             case eFadeState.FADE_IN:
                 {
-                    // Fade-in moves alpha down from 0.01 toward 0 and fade-out moves it up from 0
-                    // toward 0.01, both driven by the same capped progress.
-                    m_fadeAlpha = 0.01f - m_fadeDiff;
+                    // Fade-in moves alpha down from 1 toward 0 and fade-out moves it up from 0
+                    // toward 1, both driven by the same capped progress.
+                    m_fadeAlpha = 1.0f - m_fadeDiff;
                     break;
                 }
             case eFadeState.FADE_OUT:
@@ -576,10 +576,10 @@ public class UserInterface : MonoBehaviour
                 }
         }
 
-        // Fade-out gives (0.01 - progress) * master, falling as progress rises; fade-in gives
-        // progress * master, rising. Example with master 1 and progress 0.004: fade-out 0.006,
-        // fade-in 0.004.
-        float sfxVolume = (0.01f - m_fadeAlpha) * m_masterVolume;
+        // Fade-out gives (1 - progress) * master, falling as progress rises; fade-in gives
+        // progress * master, rising. Example with master 1 and progress 0.4: fade-out 0.6,
+        // fade-in 0.4. The music and sound volumes scale it by the saved choice.
+        float sfxVolume = (1.0f - m_fadeAlpha) * m_masterVolume;
 
         switch (m_fadeState)
         {
@@ -587,8 +587,8 @@ public class UserInterface : MonoBehaviour
                 {
                     if (HasVolumeFadeIn() == true)
                     {
-                        Managers.AudioPlayer.SetMusicVolume(sfxVolume);
-                        Managers.AudioPlayer.SetSFXVolume(sfxVolume);
+                        Managers.AudioPlayer.SetMusicVolume(sfxVolume * Managers.AudioPlayer.GetMusicVolume());
+                        Managers.AudioPlayer.SetSFXVolume(sfxVolume * Managers.AudioPlayer.GetSFXVolume());
                     }
                 }
                 break;
@@ -597,8 +597,8 @@ public class UserInterface : MonoBehaviour
                 {
                     if (HasVolumeFadeOut() == true)
                     {
-                        Managers.AudioPlayer.SetMusicVolume(sfxVolume);
-                        Managers.AudioPlayer.SetSFXVolume(sfxVolume);
+                        Managers.AudioPlayer.SetMusicVolume(sfxVolume * Managers.AudioPlayer.GetMusicVolume());
+                        Managers.AudioPlayer.SetSFXVolume(sfxVolume * Managers.AudioPlayer.GetSFXVolume());
                     }
                 }
                 break;

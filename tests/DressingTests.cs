@@ -12,7 +12,7 @@ namespace GameTests
         void Play(string level, string id)
         {
             TheGame.StartLevel(level, id, 0, false);
-            Wait(150);
+            Wait(180);
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, TheGame.GetState());
         }
 

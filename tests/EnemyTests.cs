@@ -14,7 +14,7 @@ namespace GameTests
         static void Start(int entry)
         {
             TheGame.StartLevel("grass03", "2-1", entry, false);
-            Wait(120);
+            Wait(180);
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, TheGame.GetState());
         }
 

@@ -13,7 +13,7 @@ namespace GameTests
         // Enters the map and starts the level under the marker (1-1 on a fresh profile) with JUMP.
         void PlayFromMap()
         {
-            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 300");
+            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 400");
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, State);
         }
 
@@ -22,7 +22,7 @@ namespace GameTests
         {
             Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200");
             TheGame.StartLevel("grass09", "1-9");
-            Wait(300);
+            Wait(340);
             Assert.Equal("grass09", TheGame.GetCurrentLevelName());
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, State);
         }
@@ -76,7 +76,7 @@ namespace GameTests
             Assert.Equal(PositionOf("cp1"), Level.m_giana.GetPosition());
 
             Level.m_giana.SetPosition(PositionOf("toboss"));
-            Wait(70);
+            Wait(131);
             Assert.Equal("boss09", TheGame.GetCurrentLevelName());
             Assert.True(Level.IsSubLevel());
             Assert.Equal("1-9", TheGame.GetCurrentLevelId());
@@ -95,7 +95,7 @@ namespace GameTests
         public void ElevatorLeadsToTheFinalBossWhoseDiamondExitEndsInTheMainMenu()
         {
             PlayLevel9();
-            Run("keydown LeftArrow", "wait 40", "keyup LeftArrow", "wait 104");
+            Run("keydown LeftArrow", "wait 40", "keyup LeftArrow", "wait 166");
             Assert.Equal("bossfinal", TheGame.GetCurrentLevelName());
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, State);
             StompTheDragon();
@@ -112,7 +112,7 @@ namespace GameTests
             Wait(1850);
             Assert.Equal(Game.GameState.GAME_STATE_MAINMENU, State);
             Assert.Equal(UserInterface.eScreens.SCREEN_CREDITS, UserInterface.GetGui().GetCurrentScreenId());
-            Run("touch 50 78", "wait 35");   // the credits screen's back button
+            Run("touch 50 78", "wait 70");   // the credits screen's back button
             Assert.Equal(UserInterface.eScreens.SCREEN_MAINMENU, UserInterface.GetGui().GetCurrentScreenId());
         }
 

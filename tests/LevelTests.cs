@@ -14,7 +14,7 @@ namespace GameTests
 
         static void StartFirstLevel()
         {
-            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 300");
+            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 400");
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, Game.GetGame().GetState());
         }
 
@@ -30,7 +30,7 @@ namespace GameTests
         [Fact]
         public void StartingALevelShowsItsStartScreenThenPlays()
         {
-            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 100");
+            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 160");
             Assert.Equal(Game.GameState.GAME_STATE_LEVEL_START, TheGame.GetState());
             Assert.Equal("Level 1-1", Menu.m_levelstart_levelid.text);
             Assert.Equal("x 5", Menu.m_levelstart_lifecount.text);

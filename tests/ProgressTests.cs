@@ -7,7 +7,7 @@ namespace GameTests
 {
     public class ProgressTests : GameTest
     {
-        void PlayGrass01() => Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 300");
+        void PlayGrass01() => Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200", "key Return", "wait 400");
 
         [Fact]
         public void ProgressComesBackAfterARestart()
@@ -73,6 +73,9 @@ namespace GameTests
             StartAgain();
             Assert.Equal(0.8f, Managers.AudioPlayer.MusicVolume, 3);
             Assert.Equal(0.25f, Managers.AudioPlayer.SFXVolume);
+            Run("send Menu ChangeToNormal", "wait 10");   // a screen's fade-out lowers the chosen volume over 500 ms
+            var playing = UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().First(a => a.name == "Track: music_menu");
+            Assert.InRange(playing.volume, 0.3f, 0.6f);
         }
 
         [Fact]

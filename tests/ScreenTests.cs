@@ -14,7 +14,7 @@ namespace GameTests
         static void Open(UserInterface.eScreens screen, string dialog)
         {
             Gui.SetScreen(screen);
-            Wait(5);
+            Wait(70);
             Assert.Equal(screen, Gui.GetCurrentScreenId());
             Assert.NotNull(GameObject.Find(dialog));
         }
@@ -23,7 +23,7 @@ namespace GameTests
         static void Tap(int x, int y)
         {
             Run($"touch {x} {768 - y}");
-            Wait(35);
+            Wait(70);
         }
 
         [Fact]
@@ -47,7 +47,7 @@ namespace GameTests
             Assert.Equal("0", GameObject.Find("ProfileDialog_score").GetComponentInChildren<GlFontString>().m_text);
 
             TheGame.SetState(Game.GameState.GAME_STATE_LOADING_SEQUENCE);
-            Wait(5);
+            Wait(35);
             Assert.Equal(SCREEN_STARTUP, Gui.GetCurrentScreenId());
             Assert.NotNull(GameObject.Find("SplashScreenDialog"));
             Wait(260);          // the logo fades in, stays 2 s, fades out
