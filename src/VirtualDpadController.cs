@@ -35,6 +35,8 @@ public class VirtualDpadController : DPadController
 	private int m_leftfinger = -1;
 	private int m_rightfinger = -1;
 	private int m_jumpfinger = -1;
+	private int m_sodafinger = -1;
+	private int m_bubblefinger = -1;
 	
 	bool m_shoot = false;
 	
@@ -712,7 +714,7 @@ public class VirtualDpadController : DPadController
 				{
 					// Priority on the right half is fire (punk only), then soda, then bubble, and
 					// jump otherwise. Any such finger is recorded as the jump finger, so its
-					// release ends jump and fire.
+					// release ends jump, fire, soda and bubble.
 					if(Game.GetGame().GetGameProgress().IsPunk() && m_oHudLayer.isFirePressed(realposition))
 					{
 						m_shoot = true;
@@ -871,6 +873,7 @@ public class VirtualDpadController : DPadController
 				if (nTouchIndex == m_nPadFinger)
 				{
 					m_bPadActive = false;
+					m_joysticklocked = false;
 					
 					if (m_activeKeys[(int)DPadKey.KEY_LEFT]) {
 						m_joysticklocked = false;
@@ -903,8 +906,18 @@ public class VirtualDpadController : DPadController
 						m_activeKeys[(int)DPadKey.KEY_JUMP] = false;
 					} 
 					
+					if (m_activeKeys[(int)DPadKey.KEY_SODA]) {
+						m_listener.OnPadRelease(DPadKey.KEY_SODA);
+						m_activeKeys[(int)DPadKey.KEY_SODA] = false;
+					}
+					
+					if (m_activeKeys[(int)DPadKey.KEY_BUBBLE]) {
+						m_listener.OnPadRelease(DPadKey.KEY_BUBBLE);
+						m_activeKeys[(int)DPadKey.KEY_BUBBLE] = false;
+					}
+					
 					// Fire is released on the next Update, by clearing m_shoot, and not here.
-					if (m_activeKeys[(int)DPadKey.KEY_FIRE]) 
+					if (m_shoot) 
 					{	
 						m_shoot = false;
 					}
@@ -960,6 +973,7 @@ public class VirtualDpadController : DPadController
 					if(Game.GetGame().IsKeyVisible(5)) {
 						m_listener.OnPadPress(DPadKey.KEY_SODA);
 						m_activeKeys[(int)DPadKey.KEY_SODA] = true;
+						m_sodafinger = nTouchIndex;
 					}
 					break;
 					
@@ -967,6 +981,7 @@ public class VirtualDpadController : DPadController
 					if(Game.GetGame().IsKeyVisible(4)) {
 						m_listener.OnPadPress(DPadKey.KEY_BUBBLE);
 						m_activeKeys[(int)DPadKey.KEY_BUBBLE] = true;
+						m_bubblefinger = nTouchIndex;
 					}
 					break;
 					
@@ -1008,8 +1023,8 @@ public class VirtualDpadController : DPadController
 			{
 				
 
-					// The swipe test here runs for any moving finger, not only the pad finger.
-					if (m_bPossibleSwipe)
+					// The swipe test here runs only for the pad finger.
+					if (m_bPossibleSwipe && nTouchIndex == m_nPadFinger)
 					{
 						float diffY = position.y - m_oPadStartPos.y;
 						if ((diffY < -m_fSwipeRange) || (diffY > m_fSwipeRange))
@@ -1097,6 +1112,20 @@ public class VirtualDpadController : DPadController
 						m_activeKeys[(int)DPadKey.KEY_JUMP] = false;
 					m_jumpfinger = -1;
 					
+				}
+				
+				if(nTouchIndex == m_sodafinger && m_activeKeys[(int)DPadKey.KEY_SODA])
+				{
+					m_listener.OnPadRelease(DPadKey.KEY_SODA);
+					m_activeKeys[(int)DPadKey.KEY_SODA] = false;
+					m_sodafinger = -1;
+				}
+				
+				if(nTouchIndex == m_bubblefinger && m_activeKeys[(int)DPadKey.KEY_BUBBLE])
+				{
+					m_listener.OnPadRelease(DPadKey.KEY_BUBBLE);
+					m_activeKeys[(int)DPadKey.KEY_BUBBLE] = false;
+					m_bubblefinger = -1;
 				}
 				
 				Vector2 vp3 = Camera.main.ScreenToViewportPoint(realposition);
