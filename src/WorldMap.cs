@@ -246,9 +246,9 @@ public class WorldMap : MonoBehaviour, DPadListener
             m_levelgroups["14"] = m_grid[0, 2];
             m_levelgroups["15"] = m_grid[0, 1];
             m_levelgroups["16"] = m_grid[1, 1];
-            m_levelgroups["17"] = m_grid[3, 0];
+            m_levelgroups["17"] = m_grid[1, 0];
             m_levelgroups["18"] = m_grid[2, 0];
-            m_levelgroups["19"] = m_grid[1, 0];
+            m_levelgroups["19"] = m_grid[3, 0];
         }
     }
 
@@ -1265,8 +1265,8 @@ public class WorldMap : MonoBehaviour, DPadListener
                     s_anim = "Level_completed";
                     break;
             }
-            m_levelgroups["4"].GetLevel(posTexture + '-' + level).levelMarker.Hide(true);
-            m_levelgroups["4"].GetLevel(posTexture + '-' + level).levelMarker.PlayAnim(s_anim);
+            m_levelgroups[Game.GetGame().isOtherWorld ? "14" : "4"].GetLevel(posTexture + '-' + level).levelMarker.Hide(true);
+            m_levelgroups[Game.GetGame().isOtherWorld ? "14" : "4"].GetLevel(posTexture + '-' + level).levelMarker.PlayAnim(s_anim);
         }
         else if (s_ID[0] == "10" && level == "2")
         {
@@ -1284,8 +1284,8 @@ public class WorldMap : MonoBehaviour, DPadListener
                     s_anim = "Level_completed";
                     break;
             }
-            m_levelgroups["6"].GetLevel(posTexture + '-' + level).levelMarker.Hide(true);
-            m_levelgroups["6"].GetLevel(posTexture + '-' + level).levelMarker.PlayAnim(s_anim);
+            m_levelgroups[Game.GetGame().isOtherWorld ? "16" : "6"].GetLevel(posTexture + '-' + level).levelMarker.Hide(true);
+            m_levelgroups[Game.GetGame().isOtherWorld ? "16" : "6"].GetLevel(posTexture + '-' + level).levelMarker.PlayAnim(s_anim);
         }
         else
         {
@@ -1357,11 +1357,11 @@ public class WorldMap : MonoBehaviour, DPadListener
             {
                 // The group 10 levels are looked up on their host groups, so the marker is set on
                 // the map that shows them.
-                pos = "4";
+                pos = Game.GetGame().isOtherWorld ? "14" : "4";
             }
             else if(level == "2")
             {
-                pos = "6";
+                pos = Game.GetGame().isOtherWorld ? "16" : "6";
             }
             
             switch (levelStatus)
@@ -1475,7 +1475,7 @@ public class WorldMap : MonoBehaviour, DPadListener
 
         // This walks the groups from the destination group down to group 1. Each step alternates
         // the unit move between horizontal and vertical, but MoveMap only runs once the step count
-        // has reached the start group. The sign pattern changes after three and after seven steps,
+        // has reached the start group. The sign pattern changes after three and after six steps,
         // and these moves have to match the snake layout of s_groupToGrid in the main world.
         for (; i_Dest != 1; i_Dest--)
         {
@@ -1487,7 +1487,7 @@ public class WorldMap : MonoBehaviour, DPadListener
             {
                 MoveMap(worldpos);
             }
-            if (i_Vergleich < 7)
+            if (i_Vergleich < 6)
             {
                 verbewegung = verbewegung + helper;
 
@@ -1780,17 +1780,18 @@ public class WorldMap : MonoBehaviour, DPadListener
 			foreach (LevelGroup.MapObjPath path in plist)
 			{	
 				float tmpAngle;
-				// When the current level is the path's destination, the angle is mirrored as 360
-				// minus the angle before it is compared with the ideal direction. The closest
+				// When the current level is the path's destination, the angle is turned by 180
+				// degrees before it is compared with the ideal direction. The closest
 				// match wins; on a tie, the earlier path in the list is kept.
 				if(path.destination == ActualLevelId)
 				{
-					tmpAngle = Mathf.Abs(tmpMiddle - (360f - path.angle));
+					tmpAngle = Mathf.Abs(tmpMiddle - ((path.angle + 180f) % 360f));
 				}
 				else
 				{
 					tmpAngle = Mathf.Abs(tmpMiddle - path.angle);
 				}
+				tmpAngle = Mathf.Min(tmpAngle, 360f - tmpAngle);
 				if (tmpAngle < middle)
 				{
 					middle = tmpAngle;
