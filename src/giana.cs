@@ -269,12 +269,11 @@ public class Giana : Hero
                             // the bubble stability won't grow if the character bumps into an obstacle
                             // the bumping is handled by the movement functions
                             float speed = Mathf.Sqrt(m_bubbleVerticalVelocity * m_bubbleVerticalVelocity + m_horizontalVelocity * m_horizontalVelocity);
-                            // With delta counted in milliseconds, as in the vertical move below,
-                            // even one breaking tick takes away at least delta. That already
-                            // exceeds BUBBLE_ENDURANCE (0.65), so any breaking tick drains the
-                            // bubble to zero. Faster flight drains more: at speed 128 the factor
+                            // Delta is counted in milliseconds, as in the vertical move below, so
+                            // it is scaled to seconds before draining BUBBLE_ENDURANCE (0.65).
+                            // Faster flight drains more: at speed 128 the factor
                             // is 3.
-                            m_bubbleStability -= (1.0f + speed / 64.0f) * delta;
+                            m_bubbleStability -= (1.0f + speed / 64.0f) * delta * 0.001f;
 
                             if (m_bubbleStability < 0)
                             {
@@ -1181,17 +1180,17 @@ public class Giana : Hero
 
         // By this point m_punk is already false on the punk-to-normal path, and it is still false
         // on the normal-to-punk path. So the sound and animation names below are chosen from the
-        // state after the transition, not from the target.
-        Managers.AudioPlayer.PlaySound(m_punk ? "giana_transition_normal" : "giana_transition_punk");
+        // transition state, which names the target.
+        Managers.AudioPlayer.PlaySound(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "giana_transition_normal" : "giana_transition_punk");
 
         switch (m_direction)
         {
             case CharacterDirection.DIR_LEFT:
-                StartAnimationEx(m_punk ? "transition_left_normal" : "transition_left_punk", 2);
+                StartAnimationEx(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "transition_left_normal" : "transition_left_punk", 2);
             break;
 
             case CharacterDirection.DIR_RIGHT:
-                StartAnimationEx(m_punk ? "transition_right_normal" : "transition_right_punk", 2);
+                StartAnimationEx(m_gianaState == GianaState.STATE_TRANSITION_TO_NORMAL ? "transition_right_normal" : "transition_right_punk", 2);
             break;
         }
 
