@@ -284,9 +284,9 @@ public class AnimSpriteManager : MonoBehaviour
                        
                     tempstr = _oFrameNode.GetValue( "@scale" );
                     vals = tempstr.Split(' ');
-                    float scaleX = System.Convert.ToSingle( vals[0] );
-                    float scaleY  = System.Convert.ToSingle( vals[1] );
-                    float rotation = System.Convert.ToSingle( _oFrameNode.GetValue( "@rotate" ) );
+                    float scaleX = System.Convert.ToSingle( vals[0], System.Globalization.CultureInfo.InvariantCulture );
+                    float scaleY  = System.Convert.ToSingle( vals[1], System.Globalization.CultureInfo.InvariantCulture );
+                    float rotation = System.Convert.ToSingle( _oFrameNode.GetValue( "@rotate" ), System.Globalization.CultureInfo.InvariantCulture );
                     float duration = System.Convert.ToInt32( _oFrameNode.GetValue( "@duration" ) );
                             
                     // Durations in ms are turned into 60 fps ticks and rounded. For example, 50 ms

@@ -12,12 +12,12 @@ public static class Extensions
 {
 	public static Vector2 ToVector2 (this string mystring)
 	{
-		// "(1.5,2)" becomes "1.5,2" and then (1.5, 2). float.Parse follows the current culture,
-		// and input with fewer than two parts throws.
+		// "(1.5,2)" becomes "1.5,2" and then (1.5, 2). float.Parse reads a dot as the decimal
+		// point under every culture, and input with fewer than two parts throws.
 		string aux = mystring.Substring(1, mystring.Length-2);
 		string[] tempString = aux.Split(',');
 		
-		return new Vector2(float.Parse(tempString[0]), float.Parse(tempString[1]));
+		return new Vector2(float.Parse(tempString[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tempString[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 	
 	/// <summary>

@@ -55,13 +55,13 @@ public class FlyingEnemy : Enemy
 		string xmlMaxDist1 = ParseXmlProperty (node, "maxdist1");
 		if(xmlMaxDist1 != null)
 		{
-			m_maxdist1 = (int)Convert.ToSingle(xmlMaxDist1);
+			m_maxdist1 = (int)Convert.ToSingle(xmlMaxDist1?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		string xmlMaxDist2 = ParseXmlProperty (node, "maxdist2");
 		if(xmlMaxDist2 != null)
 		{
-			m_maxdist2 = (int)Convert.ToSingle(xmlMaxDist2);
+			m_maxdist2 = (int)Convert.ToSingle(xmlMaxDist2?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
     }

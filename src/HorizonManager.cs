@@ -47,12 +47,12 @@ public class HorizonManager : MonoBehaviour
 		foreach(XMLNode node in layerNodes)
 		{
 			string file= node.GetValue("@obj");
-			float x = Convert.ToSingle(node.GetValue ("@x"));
-			float y = Convert.ToSingle(node.GetValue ("@y"));
-			float z = Convert.ToSingle(node.GetValue ("@z"));
-			float scale = Convert.ToSingle(node.GetValue ("@scale"));
-			float factorX = Convert.ToSingle(node.GetValue ("@scrollx"));
-			float factorY = Convert.ToSingle(node.GetValue ("@scrolly"));
+			float x = Convert.ToSingle(node.GetValue ("@x"), System.Globalization.CultureInfo.InvariantCulture);
+			float y = Convert.ToSingle(node.GetValue ("@y"), System.Globalization.CultureInfo.InvariantCulture);
+			float z = Convert.ToSingle(node.GetValue ("@z"), System.Globalization.CultureInfo.InvariantCulture);
+			float scale = Convert.ToSingle(node.GetValue ("@scale"), System.Globalization.CultureInfo.InvariantCulture);
+			float factorX = Convert.ToSingle(node.GetValue ("@scrollx"), System.Globalization.CultureInfo.InvariantCulture);
+			float factorY = Convert.ToSingle(node.GetValue ("@scrolly"), System.Globalization.CultureInfo.InvariantCulture);
 			
 			Parse(i, file, x, y, z, scale, factorX, factorY);
 			i++;
@@ -66,7 +66,7 @@ public class HorizonManager : MonoBehaviour
 		if(xml.GetNode("sun>0")!=null)
 		{
 			XMLNode node= xml.GetNode("sun>0");
-			float z = Convert.ToSingle(node.GetValue ("@z"));
+			float z = Convert.ToSingle(node.GetValue ("@z"), System.Globalization.CultureInfo.InvariantCulture);
 			CreateSun(z);
 		}
 	}

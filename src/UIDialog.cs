@@ -126,7 +126,7 @@ public class UIDialog : MonoBehaviour
             // Scale is optional; without it the object keeps the size that Create gives it.
             if(imageObject.GetValue("@scale") != null)
             {
-                float scale = Convert.ToSingle(imageObject.GetValue("@scale"));
+                float scale = Convert.ToSingle(imageObject.GetValue("@scale"), System.Globalization.CultureInfo.InvariantCulture);
                 dObj.SetScale(scale);
             }
             if(visibility == "false")
@@ -259,7 +259,7 @@ public class UIDialog : MonoBehaviour
         // The fader is hidden at zero alpha, so a finished fade-in leaves the dialog uncovered.
         if(m_alpha != 0)
         {
-            m_oFadeSprite.gameObject.GetComponent<Renderer>().material.color = new Color(0.5f, 0.5f, 0.5f, m_alpha);
+            m_oFadeSprite.gameObject.GetComponent<Renderer>().sharedMaterial.color = new Color(0.5f, 0.5f, 0.5f, m_alpha);
             m_oFadeSprite.Hide(false);
         }else
         {

@@ -92,7 +92,11 @@ namespace GameTests
             Assert.Equal((KeyCode.Space, MenuState.MAIN), (ControlsLayout.GetKey(DPadKey.KEY_JUMP), Menu.CurrentState));
             Run("send ControlsLayout Save");
             Assert.Equal(32, PlayerPrefs.GetInt("KEY_JUMP"));
-            StartAgain();
+            float jumpAt = Controls.m_instance.m_jumpsprite[0].transform.localPosition.x;
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a decimal comma
+            try { StartAgain(); } finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(jumpAt, Controls.m_instance.m_jumpsprite[0].transform.localPosition.x, 2);
             Assert.Equal(KeyCode.Space, TheGame.GetCurrentProfile().GetControllerButtons()[DPadKey.KEY_JUMP]);
             PlayGrass01();
             float y = TheGame.GetCurrentLevel().m_giana.GetPosition().y;
