@@ -160,10 +160,7 @@ public class AudioPlayer : MonoBehaviour
                 if (source != null)
                 {
                     source.Stop();
-                    if (source != a)
-                    {
-                        Destroy(source.gameObject);
-                    }
+                    Destroy(source.gameObject);
                 }
             }
             m_audioLoopMap[name] = a;
@@ -256,10 +253,7 @@ public class AudioPlayer : MonoBehaviour
         // A non-looping track is not recorded, so StopTrack cannot stop it.
         if (loop)
         {
-            if (m_currentTrack != source)
-            {
-                StopTrack();
-            }
+            StopTrack();
             m_currentTrack = source;
             m_currentTrackName = name;
         }
