@@ -876,14 +876,12 @@ public class VirtualDpadController : DPadController
 					m_joysticklocked = false;
 					
 					if (m_activeKeys[(int)DPadKey.KEY_LEFT]) {
-						m_joysticklocked = false;
 						m_listener.OnPadRelease(DPadKey.KEY_LEFT);
 						
 						m_activeKeys[(int)DPadKey.KEY_LEFT] = false;
 					} 
 					
 					if (m_activeKeys[(int)DPadKey.KEY_RIGHT]) {
-						m_joysticklocked = false;
 						m_listener.OnPadRelease(DPadKey.KEY_RIGHT);
 						
 						m_activeKeys[(int)DPadKey.KEY_RIGHT] = false;
