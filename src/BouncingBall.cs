@@ -51,7 +51,7 @@ public class BouncingBall : Enemy {
         base.Parse(node);
 
         string jumpHeightProp = ParseXmlProperty(node, "jumpheight");
-        m_jumpHeight = Convert.ToSingle(jumpHeightProp?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+        m_jumpHeight = jumpHeightProp.ToFloat();
 		// The height from the level data is doubled before use.
 		m_jumpHeight *= 2f;
     }

@@ -33,7 +33,7 @@ public class Creeper : LevelObject
 		
 		// pause is given in seconds and kept in milliseconds; 1.5 becomes 1500. A missing or
 		// non-numeric value throws.
-		m_pause = (int)(Convert.ToSingle(pause?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) * 1000);
+		m_pause = (int)(pause.ToFloat() * 1000);
 	}
 
 	protected override void UpdateTimed(int delta)

@@ -163,26 +163,26 @@ public class Dragon : Enemy
 		string unaimedShotsText = base.ParseXmlProperty(node, "fly_num_unaimed_shots");
 		string classicEndBossText = base.ParseXmlProperty(node, "classicmode_endboss");
 		Dragon.DragonParameters parameters = default(Dragon.DragonParameters);
-		// Convert.ToInt32 here uses the current culture and ToSingle the invariant one, with a comma
-		// read as a decimal point; both throw on text that isn't a number. The action script parser
-		// below uses the invariant culture too.
+		// Convert.ToInt32 here uses the current culture and ToFloat reads a dot or a comma under
+		// every culture; both throw on text that isn't a number. The action script parser below
+		// uses the invariant culture.
 		parameters.hitPoints = ((hitPointsText != null) ? Convert.ToInt32(hitPointsText) : 10);
 		parameters.vulnerableToShots = (vulnerableText != null && vulnerableText == "true");
 		parameters.canDie = (canDieText != null && canDieText == "true");
-		parameters.walkSpeed = ((walkSpeedText != null) ? Convert.ToSingle(walkSpeedText?.Replace(",", "."), CultureInfo.InvariantCulture) : 60f);
+		parameters.walkSpeed = ((walkSpeedText != null) ? walkSpeedText.ToFloat() : 60f);
 		parameters.walkChaseGiana = (chaseText != null && chaseText == "true");
 		// Durations are authored in seconds and stored in milliseconds. For example,
 		// walk_turndelay="1.5" becomes 1500. walk_duration and fly_duration go through ToInt32, so
 		// they must be whole seconds.
-		parameters.walkTurnDelay = ((turnDelayText != null) ? ((int)(1000f * Convert.ToSingle(turnDelayText?.Replace(",", "."), CultureInfo.InvariantCulture))) : 1000);
+		parameters.walkTurnDelay = ((turnDelayText != null) ? ((int)(1000f * turnDelayText.ToFloat())) : 1000);
 		parameters.walkFireBreath = (walkShootText == null || !(walkShootText == "false"));
-		parameters.walkFireBreathCoolDown = ((shootCoolDownText != null) ? ((int)(1000f * Convert.ToSingle(shootCoolDownText?.Replace(",", "."), CultureInfo.InvariantCulture))) : 6000);
-		parameters.walkFireBreathCoolDownAfterHit = ((shootCoolDownAfterHitText != null) ? ((int)(1000f * Convert.ToSingle(shootCoolDownAfterHitText?.Replace(",", "."), CultureInfo.InvariantCulture))) : 1000);
+		parameters.walkFireBreathCoolDown = ((shootCoolDownText != null) ? ((int)(1000f * shootCoolDownText.ToFloat())) : 6000);
+		parameters.walkFireBreathCoolDownAfterHit = ((shootCoolDownAfterHitText != null) ? ((int)(1000f * shootCoolDownAfterHitText.ToFloat())) : 1000);
 		parameters.walkDuration = ((walkDurationText != null) ? (1000 * Convert.ToInt32(walkDurationText)) : 20000);
 		parameters.hitsBeforeFlight = ((hitsBeforeFlightText != null) ? Convert.ToInt32(hitsBeforeFlightText) : 2);
 		parameters.canFly = (canFlyText == null || !(canFlyText == "false"));
-		parameters.flightSpeed.x = ((flySpeedXText != null) ? Convert.ToSingle(flySpeedXText?.Replace(",", "."), CultureInfo.InvariantCulture) : 60f);
-		parameters.flightSpeed.y = ((flySpeedYText != null) ? Convert.ToSingle(flySpeedYText?.Replace(",", "."), CultureInfo.InvariantCulture) : 60f);
+		parameters.flightSpeed.x = ((flySpeedXText != null) ? flySpeedXText.ToFloat() : 60f);
+		parameters.flightSpeed.y = ((flySpeedYText != null) ? flySpeedYText.ToFloat() : 60f);
 		parameters.flyDuration = ((flyDurationText != null) ? (1000 * Convert.ToInt32(flyDurationText)) : 20000);
 		// Default script: swoop, wait 1 s, unaimed shot, wait 3 s, unaimed shot, wait 3 s, aimed
 		// shot, wait 3 s, swoop, wait 1 s. After that the script runs out, which lands the dragon.

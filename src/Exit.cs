@@ -44,8 +44,8 @@ public class Exit : LevelObject
 		string xmlTarget = ParseXmlProperty(node, "target");
 		
 		string[] rectCoords = xmlRect.Split(' ');
-		Rect exitRect = new Rect(Convert.ToSingle(rectCoords[0].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(rectCoords[1].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture), 				
-			Convert.ToSingle(rectCoords[2].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture), Convert.ToSingle(rectCoords[3].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture));
+		Rect exitRect = new Rect(rectCoords[0].ToFloat(), rectCoords[1].ToFloat(), 				
+			rectCoords[2].ToFloat(), rectCoords[3].ToFloat());
 		
 		// Worked example: rect "100 200 16 32" becomes x 84, y 184, width 64, height 64, then x
 		// 168, y 368, width 128 after the doubling below.

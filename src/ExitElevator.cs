@@ -41,8 +41,8 @@ public class ExitElevator : LevelObject {
 		
 		m_target = xmlTarget;
 		// Distances from the data are scaled by 4 into world units.
-		m_moveDistance = Convert.ToSingle(xmlDist?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) * 4;
-		m_idleMoveDistance = Convert.ToSingle(xmlIdleDist?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) * 4;
+		m_moveDistance = xmlDist.ToFloat() * 4;
+		m_idleMoveDistance = xmlIdleDist.ToFloat() * 4;
 	}
 
 	protected override void UpdateTimed (int delta)

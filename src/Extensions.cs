@@ -1,7 +1,7 @@
 /*
  * String helpers for parsed text. ToVector2 drops the first and last characters and reads the two
- * comma-separated parts as floats. Between returns the text between the first occurrences of two
- * markers, and can trim it.
+ * comma-separated parts as floats; ToFloat reads one number from level data. Between returns the
+ * text between the first occurrences of two markers, and can trim it.
  */
 using UnityEngine;
 
@@ -18,6 +18,15 @@ public static class Extensions
 		string[] tempString = aux.Split(',');
 		
 		return new Vector2(float.Parse(tempString[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tempString[1], System.Globalization.CultureInfo.InvariantCulture));
+	}
+	
+	/// <summary>
+	/// Reads a number from level data, with a dot or a comma as the decimal point, the same under
+	/// every culture. Null gives 0.
+	/// </summary>
+	public static float ToFloat (this string mystring)
+	{
+		return System.Convert.ToSingle(mystring?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	/// <summary>

@@ -55,13 +55,13 @@ public class FlyingEnemy : Enemy
 		string xmlMaxDist1 = ParseXmlProperty (node, "maxdist1");
 		if(xmlMaxDist1 != null)
 		{
-			m_maxdist1 = (int)Convert.ToSingle(xmlMaxDist1?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+			m_maxdist1 = (int)xmlMaxDist1.ToFloat();
 		}
 		
 		string xmlMaxDist2 = ParseXmlProperty (node, "maxdist2");
 		if(xmlMaxDist2 != null)
 		{
-			m_maxdist2 = (int)Convert.ToSingle(xmlMaxDist2?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+			m_maxdist2 = (int)xmlMaxDist2.ToFloat();
 		}
 		
     }

@@ -1984,8 +1984,8 @@ public class GianaLevel : TiledLevel, DPadListener
 		string typeStr = propertyNode.GetValue("@type");
 		string directionStr = propertyNode.GetValue("@direction");
 		string[] dirValues = directionStr.Split(' ');
-		float directionX = Convert.ToSingle(dirValues[0].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-		float directionY = Convert.ToSingle(dirValues[1].Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+		float directionX = dirValues[0].ToFloat();
+		float directionY = dirValues[1].ToFloat();
 		Vector2 direction;
 		direction.x = directionX;
 		direction.y = directionY;

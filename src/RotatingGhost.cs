@@ -36,9 +36,9 @@ public class RotatingGhost : Ghost
             m_rotationDirection = RotationDirection.COUNTER_CLOCKWISE;
 
         // The XML time is in seconds and is stored in milliseconds, so 2.5 becomes 2500.
-        m_rotationTime   = System.Convert.ToSingle(time?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) * 1000;
+        m_rotationTime   = time.ToFloat() * 1000;
         // The XML radius is multiplied by four, so a radius of 8 gives an orbit of 32 units.
-        m_rotationRadius = 4 * System.Convert.ToSingle(radius?.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+        m_rotationRadius = 4 * radius.ToFloat();
     }
 
     protected override void UpdateTimed(int delta)
