@@ -793,9 +793,9 @@ public class Dragon : Enemy
 				position.x += this.m_swoopXSpeed * (float)delta * 0.0015f;
 			}
 			float flightLevel = this.m_groundLevel - this.m_flightHeight;
-			// The table gives an offset of 0..1 below flight level. For example, at 1500 of 3000
-			// ms the value is 1, so y = 684 + 1 = 685 with the defaults.
-			position.y = flightLevel + this.m_swoopLookUp.GetValue((float)this.m_swoopTimer / this.m_swoopTime);
+			// The table gives 0..1 of the flight height below flight level. For example, at 1500
+			// of 3000 ms the value is 1, so y = 684 + 340 = 1024, the ground, with the defaults.
+			position.y = flightLevel + this.m_swoopLookUp.GetValue((float)this.m_swoopTimer / this.m_swoopTime) * this.m_flightHeight;
 			this.SetPosition(position);
 		}
 	}

@@ -92,6 +92,26 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheDragonsSwoopComesDownToTheGroundAndHitsTheHero()
+        {
+            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200");
+            TheGame.StartLevel("boss09", "1-9");
+            Wait(340);
+            Dragon dragon = (Dragon)Object.FindObjectsOfType(typeof(Dragon))[0];
+            // High over the right end, out of reach, until the dragon's flight opens with a swoop.
+            for (int i = 0; i < 2000 && dragon.m_dragonState != Dragon.DragonState.DS_SWOOP_ATTACK; i++)
+            {
+                Level.m_giana.SetPosition(new Vector2(1250, 100));
+                Wait(1);
+            }
+            Assert.Equal(Dragon.DragonState.DS_SWOOP_ATTACK, dragon.m_dragonState);
+            float ahead = dragon.GetDirection() == Character.CharacterDirection.DIR_LEFT ? -180 : 180;
+            Level.m_giana.SetPosition(new Vector2(dragon.GetPosition().x + ahead, 1056));
+            Wait(60);
+            Assert.False(Level.m_giana.IsAlive());
+        }
+
+        [Fact]
         public void ElevatorLeadsToTheFinalBossWhoseDiamondExitEndsInTheMainMenu()
         {
             PlayLevel9();
