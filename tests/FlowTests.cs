@@ -17,13 +17,13 @@ namespace GameTests
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, State);
         }
 
-        // 1-9 started from the map by name and id, as the map's JUMP does.
-        void PlayLevel9()
+        // A level started as map level 1-9 by name and id, as the map's JUMP does.
+        void PlayLevel9(string name = "grass09")
         {
             Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200");
-            TheGame.StartLevel("grass09", "1-9");
+            TheGame.StartLevel(name, "1-9");
             Wait(340);
-            Assert.Equal("grass09", TheGame.GetCurrentLevelName());
+            Assert.Equal(name, TheGame.GetCurrentLevelName());
             Assert.Equal(Game.GameState.GAME_STATE_PLAY, State);
         }
 
@@ -94,9 +94,7 @@ namespace GameTests
         [Fact]
         public void TheDragonsSwoopComesDownToTheGroundAndHitsTheHero()
         {
-            Run("send Menu GoToPlay", "send Menu ChangeToNormal", "wait 200");
-            TheGame.StartLevel("boss09", "1-9");
-            Wait(340);
+            PlayLevel9("boss09");
             Dragon dragon = (Dragon)Object.FindObjectsOfType(typeof(Dragon))[0];
             // High over the right end, out of reach, until the dragon's flight opens with a swoop.
             for (int i = 0; i < 2000 && dragon.m_dragonState != Dragon.DragonState.DS_SWOOP_ATTACK; i++)
